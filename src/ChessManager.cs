@@ -16,10 +16,10 @@ public class ChessManager : MonoBehaviour
     public string promotedSq;
 
     [NonSerialized]
-    public static object isPromotion;
+    public static bool isPromotion;
 
     [NonSerialized]
-    public static object turnComplete;
+    public static bool turnComplete;
 
     public string onlineMessage;
 
@@ -648,7 +648,7 @@ public class ChessManager : MonoBehaviour
     /// </summary>
     public virtual IEnumerator Logout()
     {
-        WWW hs_out = new WWW(RuntimeServices.op_Addition(RuntimeServices.op_Addition(GUIQuabetix.servername, "login.php?blab_name="), GUIQuabetix.username));
+        WWW hs_out = new WWW(RuntimeServices.op_Addition(RuntimeServices.op_Addition(GUIQuabetix.servername, "logout.php?name="), GUIQuabetix.userid));
         yield return hs_out;
         if (!string.IsNullOrEmpty(hs_out.error))
         {

@@ -530,6 +530,7 @@ public class GUINavegation : MonoBehaviour {
 		PlayerPrefs.SetInt("UseDragDrop", GUISettingss.useDragDrop? 1 : 0);
 		PlayerPrefs.SetInt("Round", GUISettingss.round);
 		PlayerPrefs.SetInt("PieceColor", GUISettingss.colorSelection);
+		PlayerPrefs.SetInt("Language", GUISettingss.defaultLanguage);
 		PlayerPrefs.Save();
 		if(quitting)
 			Application.Quit();

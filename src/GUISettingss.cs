@@ -124,6 +124,12 @@ public class GUISettingss : MonoBehaviour {
 	[System.NonSerialized]
 	public static bool fasterRender;
 	
+	// The markers the engine puts in a move's field 5: kPiece for a promotion (GameMonitor also reads them as castling marks).
+	[System.NonSerialized]
+	public static string kPiece = "K";
+	[System.NonSerialized]
+	public static string qPiece = "Q";
+	
 	public GUISkin skintop;
 	public GUISkin skinmiddle;
 	public GUISkin skinbottom;

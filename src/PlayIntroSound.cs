@@ -27,7 +27,7 @@ public class PlayIntroSound : MonoBehaviour
 	public static bool mobile;
 	
 	public TextAsset[] players;
-	private string filesPath;
+	public static string filesPath;
 
 	public virtual void Awake()
 	{
@@ -127,6 +127,7 @@ public class PlayIntroSound : MonoBehaviour
 				defaultlang = i;
 		
 		GUISettingss.defaultLanguage = PlayerPrefs.GetInt("Language", defaultlang); 
+		StartCoroutine(LanguageManager.LoadLanguage(GUISettingss.defaultLanguage));
 		
 		string langvs = "Arabic,1\nChinese,1\nEnglish,1\nFrench,1\nGerman,1\nHindi,1\nItalian,1\nJapanese,1\nKorean,1\nPortuguese,1\nRussian,1\nSpanish,1";
 		GUISettingss.langsVersions = PlayerPrefs.GetString("LangVersions", langvs); 

@@ -1,0 +1,41 @@
+// Stand-in for UnityScript's runtime library (not the real library): its growable Array and the length helper, as the game calls them.
+using System.Collections.Generic;
+
+namespace UnityScript.Lang
+{
+	public class Array
+	{
+		private readonly List<object> items;
+
+		public Array(params object[] items) { this.items = new List<object>(items); }
+
+		public static implicit operator Array(string[] items) => new Array(items);
+
+		public int length => items.Count;
+		public int Count => items.Count;
+		public object this[int index] { get => items[index]; set => items[index] = value; }
+		public int Push(object item) { items.Add(item); return items.Count; }
+
+		public object Pop()
+		{
+			object last = items[items.Count - 1];
+			items.RemoveAt(items.Count - 1);
+			return last;
+		}
+
+		public void Clear() => items.Clear();
+
+		public System.Array ToBuiltin(System.Type type)
+		{
+			System.Array result = System.Array.CreateInstance(type, items.Count);
+			for (int i = 0; i < items.Count; i++) result.SetValue(items[i], i);
+			return result;
+		}
+	}
+
+	public static class Extensions
+	{
+		public static int get_length(System.Array a) => a.Length;
+		public static int get_length(string s) => s.Length;
+	}
+}
