@@ -271,6 +271,25 @@ public class ChessManager : MonoBehaviour
             else if (GUISettingss.selectionMode == 1)
             {
                 StartCoroutine(SpeakString(RuntimeServices.op_Addition("your turn ", (!GUISettingss.chessEngine.GameTurn.Equals("black")) ? GUISettingss.player1 : GUISettingss.player2)));
+                CameraControl.isChangeTurn = true;
+            }
+            // A mate names the winning side's player and a draw ends the game in GUINavegation's
+            // dialog; a check sounds.
+            CameraControl cameraControl = (CameraControl)Camera.main.GetComponent(typeof(CameraControl));
+            if (GUISettingss.chessEngine.GameTurn.Contains("Wins"))
+            {
+                cameraControl.PlayCheckMate();
+                GUINavegation.winner = GUISettingss.chessEngine.GameTurn.Contains("hite") ? GUISettingss.player1 : GUISettingss.player2;
+                GUINavegation.finished = true;
+            }
+            else if (!GUISettingss.chessEngine.GameTurn.Contains("hite") && !GUISettingss.chessEngine.GameTurn.Contains("lack"))
+            {
+                GUINavegation.isStalemate = true;
+                GUINavegation.finished = true;
+            }
+            else if (GUISettingss.chessEngine.InCheck)
+            {
+                cameraControl.PlayCheck();
             }
             prevTurn = GUISettingss.chessEngine.GameTurn;
         }

@@ -678,10 +678,9 @@ public class GUISettingss : MonoBehaviour {
 			round = storage.round;
 			chessEngine.isAgainstComputer = false;
 			chessEngine.myColor = string.Empty;
-			// Names are taken crosswise from storage, so storage.player1 becomes player2 and
-			// storage.player2 becomes player1.
-			player2 = storage.player1;
-			player1 = storage.player2;
+			// White is player1, as the game was saved.
+			player1 = storage.player1;
+			player2 = storage.player2;
 			chessEngine.Restart();
 			auxPlayList.Clear();
 			sanAuxPlayList.Clear();

@@ -180,9 +180,9 @@ public class GameGUI : MonoBehaviour
 		
 		
 		
-		// History stepping is blocked while a move is in progress, in selection mode 2, after the
-		// game ends, or while the monitor forbids it.
-		GUI.enabled=(ChessManager.turnComplete && GUISettingss.selectionMode!=2 && !GUINavegation.finished && !GUISettingss.chessEngine.IsFinished && monitor.canMoveHistory);
+		// History stepping is blocked while a move is in progress or the engine is searching, in
+		// selection mode 2, after the game ends, or while the monitor forbids it.
+		GUI.enabled=(ChessManager.turnComplete && GUISettingss.selectionMode!=2 && !GUINavegation.finished && GUISettingss.chessEngine.IsFinished && monitor.canMoveHistory);
 		GUI.skin = skinleft;
 		if (GUI.Button(new Rect(10,210,100,60),"Prev")){
 			StartCoroutine(monitor.UndoPlay());

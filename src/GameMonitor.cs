@@ -24,6 +24,7 @@ public class GameMonitor : MonoBehaviour {
 	private int i;
 	
 	private string strPlay;
+	private string replayPlay;
 	
 	private ChessManager manager;
 	private CameraControl camControl;
@@ -104,20 +105,20 @@ public class GameMonitor : MonoBehaviour {
 		
 		
 		// Only the computer's turn advances the stall timer, measured from the last turn change.
-		if(GUISettingss.chessEngine.GameTurn.Contains("Computer"))
+		if(GUISettingss.chessEngine.GameTurn.Contains("computer"))
 		emergencyTimer = (int)(Time.time - emergencyOffset);
 		
 		
 		
 		// Index 9 equal to "y" marks a finished move; clearing the source keeps the same move from
-		// being recorded twice, and tempPlayArr stays set until AddPlay captures it.
+		// being recorded twice, and AddPlay takes its copy of tempPlayArr before it is cleared.
 		if(tempPlayArr == null && GUISettingss.chessEngine.gameMove != null && GUISettingss.chessEngine.gameMove[9] == "y") {
 			
 			tempPlayArr = GUISettingss.chessEngine.gameMove;
 			
 			StartCoroutine(AddPlay());
 			
-			GUISettingss.chessEngine.gameMove = null;
+			tempPlayArr = GUISettingss.chessEngine.gameMove = null;
 			
 		} else if(tempPlayArr == null && GUISettingss.chessEngine.myGameMove != null && GUISettingss.chessEngine.myGameMove[9] == "y") {
 			
@@ -135,7 +136,7 @@ public class GameMonitor : MonoBehaviour {
 		// Replay is refused while a replay piece still exists, so two replays cannot overlap.
 		if(Input.GetKeyDown("r") && !strPlay.Equals(string.Empty) && GUISettingss.replayPiece == null && GUISettingss.replayCastlePiece == null) {
 			
-			manager.StartReplay(strPlay);
+			manager.StartReplay(replayPlay);
 			
 		}
 		
@@ -194,6 +195,10 @@ public class GameMonitor : MonoBehaviour {
 			
 			string strPiece = arr[7];
 			string strColor = arr[8];
+			
+			replayPlay = strColor + "-" + strPiece.ToLower() + "-" + strfrom + "-" + strto;
+			if(arr[4] != string.Empty)
+			replayPlay += "-" + arr[4] + "-" + (arr[4] == "O-O" ? "h" : "a") + arr[1] + "-" + (arr[4] == "O-O" ? "f" : "d") + arr[1];
 			
 			switch(strPiece) {
 				
@@ -292,8 +297,7 @@ public class GameMonitor : MonoBehaviour {
 				
 				GUISettingss.playList.Push(historicPlay);
 				
-				// canMoveHistory stays false on this path, so later undo and redo calls return at
-				// once.
+				canMoveHistory = true;
 				yield break;
 				
 			}

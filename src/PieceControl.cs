@@ -59,6 +59,11 @@ public class PieceControl : MonoBehaviour {
 	
 	private float startTime;
 	
+	// How many of the engine's board moves this piece has followed.
+	private int seen;
+	
+	private static readonly string[] pieceTypes = { "pawn", "rook", "knight", "bishop", "queen", "king" };
+	
 	public PieceControl () {
 		
 		constOffset = 5.6f;
@@ -97,6 +102,145 @@ public class PieceControl : MonoBehaviour {
 
 			}
 
+	}
+	
+	/// <summary>
+	/// Finds the board, camera and its square, and takes its colour and type from the engine's piece there.
+	/// </summary>
+	public virtual void Start () {
+		
+		myTransform = transform;
+		board = GameObject.Find("ChessBoard");
+		boardManager = board.GetComponent(typeof(ChessManager)) as ChessManager;
+		camCon = Camera.main.GetComponent(typeof(CameraControl)) as CameraControl;
+		
+		// One square is 1.4 units, so this turns board coordinates into files and ranks 1 to 8.
+		constLenght = 1 / 1.4f;
+		boardPos = ConvertToBoardBlock(ConvertCoordinates(myTransform.position.x, constOffset), ConvertCoordinates(myTransform.position.z, constOffset));
+		
+		int pieceId = GUISettingss.chessEngine.GetPieceAt(boardPos[0] - 'a', boardPos[1] - '1');
+		pieceColor = pieceId > 6 ? "black" : "white";
+		pieceType = pieceTypes[(pieceId - 1) % 6];
+		
+		lock(GUISettingss.chessEngine.boardMoves)
+			seen = GUISettingss.chessEngine.boardMoves.Count;
+		
+	}
+	
+	/// <summary>
+	/// Follows every move the engine makes, whoever made it: the piece travels to its new square, or
+	/// disappears when captured.
+	/// </summary>
+	public virtual void Update () {
+		
+		System.Collections.Generic.List<string> moves = GUISettingss.chessEngine.boardMoves;
+		lock(moves) {
+			
+			if(seen > moves.Count)
+			seen = moves.Count;
+			
+			for(; seen < moves.Count; seen++) {
+				
+				String[] move = moves[seen].Split('-');
+				if(move[0] != boardPos)
+				continue;
+				
+				if(move[1] == string.Empty) {
+					Destroy(gameObject);
+					return;
+				}
+				
+				boardPos = move[1];
+				imMoving = true;
+				
+			}
+		}
+		
+		if(!imMoving || imPicked)
+		return;
+		
+		myDest = board.transform.Find(boardPos).position;
+		myTransform.position = Vector3.Lerp(myTransform.position, myDest, Time.deltaTime * movSpeed);
+		
+		if((myDest - myTransform.position).magnitude < 0.05f) {
+			
+			myTransform.position = myDest;
+			imMoving = false;
+			
+			if(pieceType == "pawn" && (boardPos[1] == '1' || boardPos[1] == '8'))
+			Promote();
+			
+		}
+		
+	}
+	
+	/// <summary>
+	/// A pawn on the last rank: a person's promotion opens GameGUI's dialog; the online opponent's, or
+	/// the computer's (already made in the engine), replaces the pawn at once.
+	/// </summary>
+	public virtual void Promote () {
+		
+		int pieceId = GUISettingss.chessEngine.GetPieceAt(boardPos[0] - 'a', boardPos[1] - '1');
+		
+		boardManager.promotedPiece = gameObject;
+		boardManager.promotedSq = boardPos;
+		
+		if(GUISettingss.chessEngine.remotePromotion != null)
+			boardManager.PromoteComputerPawn(GUISettingss.chessEngine.remotePromotion);
+		else if(pieceId % 6 == 1)
+			ChessManager.isPromotion = true;
+		else
+			boardManager.PromoteComputerPawn(pieceTypes[(pieceId - 1) % 6]);
+		
+	}
+	
+	/// <summary>
+	/// The drop: on a valid square the move is played, otherwise the piece goes back to its square.
+	/// </summary>
+	public virtual void OnMouseUp () {
+		
+		if(!imPicked)
+		return;
+		
+		imPicked = false;
+		
+		if(tmpComtrol != null) {
+			
+			tmpComtrol.SetSelected(false);
+			tmpComtrol = null;
+			
+			if(GUISettingss.chessEngine.IsPlayValid(pieceType + "-" + pieceColor + "-" + boardPos + "-" + possibleDest)) {
+				
+				GUISettingss.chessEngine.PutMove(boardPos, possibleDest, null, false);
+				SendOnline(boardManager, boardPos, possibleDest);
+				
+				if(GUISettingss.selectionMode == 2 && GUISettingss.isMyTurn)
+				GUISettingss.isMyTurn = false;
+				
+			}
+		}
+		
+		// Update sends it to the new square once it reads the move, else back to its own.
+		imMoving = true;
+		
+		camCon.PlayDrop();
+		
+		ChessManager.turnComplete = true;
+		
+	}
+	
+	/// <summary>
+	/// A person's move in online play goes to the opponent; a pawn waiting on the last rank for its
+	/// promotion holds it until the dialog adds the piece (ChessManager.PromotePawn).
+	/// </summary>
+	public static void SendOnline (ChessManager manager, string from, string to) {
+		
+		if(GUISettingss.selectionMode != 2)
+		return;
+		
+		ChessManager.isPromotion = (to[1] == '1' || to[1] == '8') && GUISettingss.chessEngine.GetPieceAt(to[0] - 'a', to[1] - '1') % 6 == 1;
+		manager.onlineMessage = from + "-" + to;
+		
 	}
 	
 	public virtual void OnMouseDrag () {
@@ -143,8 +287,7 @@ public class PieceControl : MonoBehaviour {
 	
 	public virtual int ConvertCoordinates (float oldCoord, float conversion) {
 		
-		// Shifts the coordinate into 0 to 2*constOffset and scales by constLenght; constLenght is
-		// never set here, so it stays 0 unless assigned elsewhere.
+		// Shifts the coordinate into 0 to 2*constOffset and scales by constLenght, set in Start.
 		return Mathf.CeilToInt((oldCoord + conversion) * constLenght);
 		
 	}

@@ -59,6 +59,7 @@ public class SquareControlClick : MonoBehaviour {
 			if(GUISettingss.chessEngine.IsDestinationValid(manager.selectedSquare, myName)) {
 				
 				GUISettingss.chessEngine.PutMove(manager.selectedSquare, myName, null, false);
+				PieceControl.SendOnline(manager, manager.selectedSquare, myName);
 				
 				manager.selectedSquare = null;
 				
