@@ -37,7 +37,7 @@ namespace UnityEngine
 		}
 
 		internal static IEnumerable<FieldInfo> Serialized(Type type) => type.GetFields(BindingFlags.Public | BindingFlags.Instance)
-			.Where(f => f.DeclaringType.IsSubclassOf(typeof(Component)) && (f.Attributes & FieldAttributes.NotSerialized) == 0 && !f.IsInitOnly);
+			.Where(f => f.DeclaringType.IsSubclassOf(typeof(Component)) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly);
 
 		private static void Call(Component c, string method, params object[] args)
 		{
