@@ -187,7 +187,6 @@ public class GUINavegation : MonoBehaviour {
 								GUISettingss.chessEngine.myColor = "computerWhite";
 								GUISettingss.colorPlayer1 = "black";
 								GUISettingss.colorPlayer2 = "white";
-								GUISettingss.player2 = GUISettingss.player1;
 								GUISettingss.player1 ="Computer";
 							}
 						}

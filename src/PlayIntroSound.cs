@@ -46,7 +46,7 @@ public class PlayIntroSound : MonoBehaviour
 			mobile = true;
 		}
 		else
-			filesPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/Library/Application Support/quabeTix Games/Chess/Game States";	
+			filesPath = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile) + "/Library/Application Support/quabeTix Games/Chess/Game States";	
 		
 		if (Application.platform == RuntimePlatform.IPhonePlayer)
 		{

@@ -25,7 +25,7 @@ namespace UnityEngine
 		public static string loadedLevelName { get; internal set; } = "";
 		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 		public static string dataPath => AppContext.BaseDirectory;
-		public static string persistentDataPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), ".config/unity3d/Chess");
+		public static string persistentDataPath => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config/unity3d/Chess");
 		public static SystemLanguage systemLanguage
 		{
 			get
