@@ -69,6 +69,9 @@ public class ChessClassicEngine {
 		Reset(Initial());
 	}
 
+	// A pawn on the last rank waits for PromotePlayerPawn (the board keeps it on its square meanwhile).
+	public bool IsPromoting { get { return pending != 0; } }
+
 	public int GetPieceAt (int file, int rank) {
 		int v = pos[91 - 10 * rank + file];
 		return v == 0 ? 0 : SetIndex[Math.Abs(v) / 10] + (v < 0 ? 6 : 0);

@@ -187,7 +187,7 @@ public class PieceControl : MonoBehaviour {
 		
 		if(GUISettingss.chessEngine.remotePromotion != null)
 			boardManager.PromoteComputerPawn(GUISettingss.chessEngine.remotePromotion);
-		else if(pieceId % 6 == 1)
+		else if(GUISettingss.chessEngine.IsPromoting)
 			ChessManager.isPromotion = true;
 		else
 			boardManager.PromoteComputerPawn(pieceTypes[(pieceId - 1) % 6]);
@@ -238,7 +238,7 @@ public class PieceControl : MonoBehaviour {
 		if(GUISettingss.selectionMode != 2)
 		return;
 		
-		ChessManager.isPromotion = (to[1] == '1' || to[1] == '8') && GUISettingss.chessEngine.GetPieceAt(to[0] - 'a', to[1] - '1') % 6 == 1;
+		ChessManager.isPromotion = GUISettingss.chessEngine.IsPromoting;
 		manager.onlineMessage = from + "-" + to;
 		
 	}

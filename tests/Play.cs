@@ -26,6 +26,7 @@ public static class Play
 		Player.sceneBuilder = scenes ?? Scenes.Build;
 		Player.Reset("Intro");
 		Until(() => Application.loadedLevelName != "Intro");
+		Frames(2);
 	}
 
 	public static void Frames(int n, int sleepMs = 0)

@@ -40,55 +40,72 @@ namespace UnityEngine
 		public static Matrix4x4 matrix;
 
 		internal static List<string> drawn = new List<string>(), shown = new List<string>();
-		// The pending act: the control's number (or -1 with its text), and what it sets.
-		internal static int actIndex = -2;
-		internal static string actText, actValue;
+		internal static List<Rect> drawnRects = new List<Rect>(), shownRects = new List<Rect>();
+		// A click lands on a point of the screen, and the first enabled control drawn there takes it, as in Unity;
+		// `type` and `slide` set the control with that number.
+		internal static Vector2? clickAt;
+		internal static int actIndex = -1;
+		internal static string actValue;
+		private static Vector2 offset;
 
-		private static int Draw(string kind, string text, bool interactive = true)
+		private static int Draw(string kind, string text, Rect r, bool interactive = true)
 		{
 			drawn.Add(kind + " \"" + text + "\"" + (interactive && !enabled ? " (disabled)" : ""));
+			drawnRects.Add(new Rect(r.x + offset.x, r.y + offset.y, r.width, r.height));
 			return drawn.Count - 1;
 		}
 
-		private static bool Acted(int index, string text)
+		private static bool Acted(int index)
 		{
-			if (!enabled || !(actIndex == index || (actIndex == -1 && actText == text))) return false;
-			actIndex = -2;
+			if (!enabled) return false;
+			if (index == actIndex) { actIndex = -1; return true; }
+			if (clickAt == null || !drawnRects[index].Contains(clickAt.Value)) return false;
+			clickAt = null;
 			return true;
 		}
 
-		public static void Label(Rect r, string text) => Draw("Label", text, false);
-		public static void Label(Rect r, string text, GUIStyle style) => Draw("Label", text, false);
-		public static void Box(Rect r, string text) { if (text != "") Draw("Box", text, false); }
+		public static void Label(Rect r, string text) => Draw("Label", text, r, false);
+		public static void Label(Rect r, string text, GUIStyle style) => Draw("Label", text, r, false);
+		public static void Box(Rect r, string text) { if (text != "") Draw("Box", text, r, false); }
 		public static void DrawTexture(Rect r, Texture t, ScaleMode mode, bool alpha, float aspect) { }
 		public static void DragWindow() { }
-		public static void EndScrollView() { }
-		public static Vector2 BeginScrollView(Rect r, Vector2 position, Rect view) => position;
-		public static bool Button(Rect r, string text) => Acted(Draw("Button", text), text);
-		public static bool Toggle(Rect r, bool value, string text) => Acted(Draw("Toggle", text + (value ? " [on]" : " [off]")), text) ? !value : value;
+		private static readonly Stack<Vector2> offsets = new Stack<Vector2>();
 
-		public static string TextField(Rect r, string text) => Acted(Draw("TextField", text), text) ? actValue : text;
+		public static Vector2 BeginScrollView(Rect r, Vector2 position, Rect view)
+		{
+			offsets.Push(offset);
+			offset += new Vector2(r.x - position.x, r.y - position.y);
+			return position;
+		}
 
-		public static string PasswordField(Rect r, string text, char mask) => Acted(Draw("PasswordField", new string(mask, text.Length)), null) ? actValue : text;
+		public static void EndScrollView() => offset = offsets.Pop();
+		public static bool Button(Rect r, string text) => Acted(Draw("Button", text, r));
+		public static bool Toggle(Rect r, bool value, string text) => Acted(Draw("Toggle", text + (value ? " [on]" : " [off]"), r)) ? !value : value;
+		public static string TextField(Rect r, string text) => Acted(Draw("TextField", text, r)) && actValue != null ? actValue : text;
+		public static string PasswordField(Rect r, string text, char mask) => Acted(Draw("PasswordField", new string(mask, text.Length), r)) && actValue != null ? actValue : text;
 
 		public static float HorizontalSlider(Rect r, float value, float min, float max) =>
-			Acted(Draw("Slider", value.ToString("0.00") + " (" + min + ".." + max + ")"), null) ? Mathf.Clamp(float.Parse(actValue, System.Globalization.CultureInfo.InvariantCulture), min, max) : value;
+			Acted(Draw("Slider", value.ToString("0.00") + " (" + min + ".." + max + ")", r)) && actValue != null ? Mathf.Clamp(float.Parse(actValue, System.Globalization.CultureInfo.InvariantCulture), min, max) : value;
 
 		public static int SelectionGrid(Rect r, int selected, string[] texts, int xCount)
 		{
 			int result = selected;
+			int rows = (texts.Length + xCount - 1) / xCount;
 			for (int i = 0; i < texts.Length; i++)
 			{
-				string text = texts[i] != "" ? texts[i] : skin.name;
-				if (Acted(Draw("Grid", text + (i == selected ? " [x]" : "")), text)) result = i;
+				Rect cell = new Rect(r.x + i % xCount * r.width / xCount, r.y + i / xCount * r.height / rows, r.width / xCount, r.height / rows);
+				if (Acted(Draw("Grid", (texts[i] != "" ? texts[i] : skin.name) + (i == selected ? " [x]" : ""), cell))) result = i;
 			}
 			return result;
 		}
 
 		public static Rect Window(int id, Rect r, WindowFunction func, string title)
 		{
-			Draw("Window", title, false);
+			Draw("Window", title, r, false);
+			offsets.Push(offset);
+			offset = new Vector2(r.x, r.y);
 			func(id);
+			offset = offsets.Pop();
 			return r;
 		}
 	}

@@ -8,6 +8,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
@@ -143,6 +144,7 @@ namespace UnityEngine
 			}
 			foreach (Component c in Behaviours()) if (c && started.Contains(c)) Call(c, "LateUpdate");
 			GUI.drawn = new List<string>();
+			GUI.drawnRects = new List<Rect>();
 			foreach (Component c in Behaviours().Where(started.Contains))
 			{
 				GUI.skin = null;
@@ -150,7 +152,9 @@ namespace UnityEngine
 				if (c) Call(c, "OnGUI");
 			}
 			GUI.shown = GUI.drawn;
-			GUI.actIndex = -2;
+			GUI.shownRects = GUI.drawnRects;
+			GUI.clickAt = null;
+			GUI.actIndex = -1;
 			foreach (Object o in destroyQueue.ToList()) Remove(o);
 			destroyQueue.Clear();
 			objects.RemoveAll(o => !o);
@@ -175,6 +179,16 @@ namespace UnityEngine
 			return objects.FirstOrDefault(o => o && o.GetComponent("PieceControl") && Math.Abs(o.transform.position.x - p.x) < 0.7f && Math.Abs(o.transform.position.z - p.z) < 0.7f);
 		}
 
+		/// A click in the middle of control N, or of the first button, toggle or grid entry with that text, as shown last frame.
+		private static void Click(string target)
+		{
+			int n = int.TryParse(target, out int i) ? i : GUI.shown.FindIndex(c => Regex.IsMatch(c, "^(Button|Toggle|Grid) \"" + Regex.Escape(target) + "( \\[(x|on|off)\\])?\""));
+			if (n < 0 || n >= GUI.shownRects.Count) return;
+			Rect r = GUI.shownRects[n];
+			GUI.actValue = null;
+			GUI.clickAt = new Vector2(r.x + r.width / 2, r.y + r.height / 2);
+		}
+
 		/// One console command (look, click, type, slide, key, mouse, drag, quit); its acts run one a frame.
 		/// Returns what the command prints.
 		public static string Command(string line)
@@ -186,7 +200,7 @@ namespace UnityEngine
 			{
 				case "look": return Look();
 				case "quit": inputs.Enqueue(Quit); return "";
-				case "click": inputs.Enqueue(() => { bool n = int.TryParse(rest, out GUI.actIndex); if (!n) { GUI.actIndex = -1; GUI.actText = rest; } }); return "";
+				case "click": inputs.Enqueue(() => Click(rest)); return "";
 				case "type":
 				case "slide": inputs.Enqueue(() => { GUI.actIndex = int.Parse(w[1]); GUI.actValue = w.Length > 2 ? w[2] : ""; }); return "";
 				case "key": inputs.Enqueue(() => Input.keys.UnionWith(rest.Split('+').Select(k => k == "ctrl" ? "left ctrl" : k))); return "";
