@@ -86,6 +86,7 @@ namespace UnityEngine
 			started.Clear();
 			nextLevel = null;
 			Application.loadedLevelName = scene;
+			GUI.shown = new List<string>();
 			building = true;
 			sceneBuilder(scene);
 			building = false;
@@ -134,6 +135,7 @@ namespace UnityEngine
 			Time.time += dt;
 			Input.keys.Clear();
 			Input.mouseUp = false;
+			settled = inputs.Count == 0;
 			if (inputs.Count > 0) inputs.Dequeue()();
 			foreach (Component c in Behaviours().Where(c => started.Add(c))) if (c) Call(c, "Start");
 			foreach (Component c in Behaviours()) if (c && started.Contains(c)) Call(c, "Update");
@@ -227,8 +229,9 @@ namespace UnityEngine
 			}
 		}
 
-		/// Whether every input act given so far has run.
-		public static bool Idle => inputs.Count == 0;
+		/// Whether every input act given so far has run, and a whole frame since.
+		public static bool Idle => inputs.Count == 0 && settled;
+		private static bool settled;
 
 		public static string Look()
 		{
