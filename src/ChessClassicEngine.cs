@@ -167,14 +167,14 @@ public class ChessClassicEngine {
 	}
 
 	public string GetStateAsString () {
-		return string.Join(",", pos.Take(120)) + "*" + Flags(1) + "*" + Flags(8);
+		return string.Join(",", pos.Take(120).Select(x => x.ToString(System.Globalization.CultureInfo.InvariantCulture))) + "*" + Flags(1) + "*" + Flags(8);
 	}
 
 	public void FillStateWithString (string board, string whiteCastling, string blackCastling, string passant, bool check, string turn, bool againstComputer) {
 		int[] p = new int[N];
 		string[] v = board.Split(','), c = (whiteCastling + "," + blackCastling).Split(',');
 		for (int i = 0; i < 120; i++) {
-			p[i] = int.Parse(v[i]);
+			p[i] = int.Parse(v[i], System.Globalization.CultureInfo.InvariantCulture);
 			if (p[i] == 90) p[WK] = i;
 			if (p[i] == -90) p[BK] = i;
 		}

@@ -180,14 +180,14 @@ public class GUINavegation : MonoBehaviour {
 								GUISettingss.chessEngine.GameTurn = "white";
 								GUISettingss.colorPlayer1 = "white";
 								GUISettingss.colorPlayer2 = "black";
-								GUISettingss.player2 ="Computer";
+								GUISettingss.player2 = LanguageManager.GetText("Computer");
 							}
 							else {
 								GUISettingss.chessEngine.GameTurn = "computerWhite";
 								GUISettingss.chessEngine.myColor = "computerWhite";
 								GUISettingss.colorPlayer1 = "black";
 								GUISettingss.colorPlayer2 = "white";
-								GUISettingss.player1 ="Computer";
+								GUISettingss.player1 = LanguageManager.GetText("Computer");
 							}
 						}
 						

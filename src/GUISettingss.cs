@@ -661,11 +661,12 @@ public class GUISettingss : MonoBehaviour {
 		{
 			if (storage == null) storage = new PlayStorage();
 			gameList = storage.LoadGameList(nameOfFile);
-			// If loading throws, gameList keeps its previous value.
 			labelLowerLimit2 = gameList.Length*40;
 		}
 		catch (System.Exception ex)
 		{
+			// A file that cannot be read leaves the file list shown.
+			loadStage = 0;
 		}
 	}
 	

@@ -56,7 +56,7 @@ public class GameGUI : MonoBehaviour
 		// The default file name follows the selection mode. In mode 0 it uses whichever player is
 		// not the computer.
 		if (GUISettingss.selectionMode==0){
-			if (GUISettingss.player1!="Computer")
+			if (GUISettingss.player1!=LanguageManager.GetText("Computer"))
 				nameOfFile=GUISettingss.player1;
 			else 
 				nameOfFile=GUISettingss.player2;
