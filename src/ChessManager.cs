@@ -604,16 +604,8 @@ public class ChessManager : MonoBehaviour
             }
             if (tsender == GUIQuabetix.opponent && tmessage.IndexOf(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Send Surrender message from ", GUIQuabetix.opponent), " to "), GUIQuabetix.username)) > -1)
             {
-                // The side whose turn it is loses. While it is our turn, the opponent is named
-                // winner.
-                if (GUISettingss.isMyTurn)
-                {
-                    GUINavegation.winner = GUIQuabetix.opponent;
-                }
-                else
-                {
-                    GUINavegation.winner = GUIQuabetix.username;
-                }
+                // The opponent gave up, whoever's turn it is.
+                GUINavegation.winner = GUIQuabetix.username;
                 GUINavegation.finished = true;
             }
             if (tsender == GUIQuabetix.opponent && tmessage.IndexOf(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Stop Game from ", GUIQuabetix.opponent), " to "), GUIQuabetix.username)) > -1)

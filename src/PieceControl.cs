@@ -153,6 +153,11 @@ public class PieceControl : MonoBehaviour {
 				boardPos = move[1];
 				imMoving = true;
 				
+				if(pieceType == "pawn" && (boardPos[1] == '1' || boardPos[1] == '8')) {
+					Promote();
+					return;
+				}
+				
 			}
 		}
 		
@@ -166,9 +171,6 @@ public class PieceControl : MonoBehaviour {
 			
 			myTransform.position = myDest;
 			imMoving = false;
-			
-			if(pieceType == "pawn" && (boardPos[1] == '1' || boardPos[1] == '8'))
-			Promote();
 			
 		}
 		

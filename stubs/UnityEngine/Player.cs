@@ -136,7 +136,9 @@ namespace UnityEngine
 			Input.keys.Clear();
 			Input.mouseUp = false;
 			settled = inputs.Count == 0;
-			if (inputs.Count > 0) inputs.Dequeue()();
+			if (inputs.Count > 0)
+				try { inputs.Dequeue()(); }
+				catch (Exception e) { Report(e); }
 			foreach (Component c in Behaviours().Where(c => started.Add(c))) if (c) Call(c, "Start");
 			foreach (Component c in Behaviours()) if (c && started.Contains(c)) Call(c, "Update");
 			foreach (Routine r in routines.ToList())
