@@ -55,13 +55,7 @@ public class GUIQuabetix : MonoBehaviour {
 	/// "lastID^messages^users": messages "time*id#sender*text", users "id#name*status", joined by '|'.
 	/// </summary>
 	public virtual IEnumerator Poll () {
-		WWWForm form = new WWWForm();
-		form.AddField( "ajx_user", userid );
-		form.AddField( "ajx_name", status + username);
-		form.AddField( "ajx_last", lastID);
-		form.AddField( "ajx_zone", 0 );
-		form.AddField( "rnd", 36843314 );
-		WWW hs_post = new WWW(servername + "aroom.php", form);
+		WWW hs_post = new WWW(servername + "aroom.php", RoomForm());
 		yield return hs_post;
 		if(!string.IsNullOrEmpty(hs_post.error)) {
 			print("Error: " + hs_post.error);
@@ -160,13 +154,19 @@ public class GUIQuabetix : MonoBehaviour {
 		statuslist = new string[0];
 	}
 
-	public virtual IEnumerator SendMsg (string msg) {
+	// The fields every request to the room carries.
+	private WWWForm RoomForm () {
 		WWWForm form = new WWWForm();
 		form.AddField( "ajx_user", userid );
 		form.AddField( "ajx_name", status + username);
 		form.AddField( "ajx_last", lastID);
 		form.AddField( "ajx_zone", 0 );
 		form.AddField( "rnd", 36843314 );
+		return form;
+	}
+
+	public virtual IEnumerator SendMsg (string msg) {
+		WWWForm form = RoomForm();
 		form.AddField( "ajx_line", msg );
 		form.AddField( "ajx_lbiu", "000" );
 		form.AddField( "ajx_lclr", 0 );
