@@ -129,6 +129,8 @@ public class GameTests
 		Move("a1", "a8");
 		Play.Frames(10);
 		Assert.Equal("White-Wins", GUISettingss.chessEngine.GameTurn);
+		Assert.Equal("check", GameObject.Find("g8").GetComponent<Renderer>().material.mainTexture.name);
+		Assert.Equal("checkmate", Camera.main.GetComponent<AudioSource>().clip.name);
 		Assert.Contains(GUISettingss.player1 + " " + LanguageManager.GetText("IsTheWinner"), Play.Look());
 		Play.Do("click No");
 		Assert.Equal("Settings", Application.loadedLevelName);
