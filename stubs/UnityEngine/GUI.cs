@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (not Unity itself): immediate-mode GUI drawn as a numbered list of controls on the console.
-// Each frame's controls are recorded; `click`, `type` and `slide` act on a control of the next frame by its number or text.
+// Each frame's controls are recorded with their places; a click lands on a point of the next frame, `type` and `slide` on a number.
 using System;
 using System.Collections.Generic;
 
@@ -46,7 +46,7 @@ namespace UnityEngine
 		internal static Vector2? clickAt;
 		internal static int actIndex = -1;
 		internal static string actValue;
-		private static Vector2 offset;
+		internal static Vector2 offset;
 
 		private static int Draw(string kind, string text, Rect r, bool interactive = true)
 		{

@@ -152,6 +152,7 @@ namespace UnityEngine
 			foreach (Component c in Behaviours().Where(started.Contains))
 			{
 				GUI.skin = null;
+				GUI.offset = Vector2.zero;
 				GUI.enabled = true;
 				if (c) Call(c, "OnGUI");
 			}
