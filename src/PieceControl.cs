@@ -139,9 +139,9 @@ public class PieceControl : MonoBehaviour {
 			if(seen > moves.Count)
 			seen = moves.Count;
 			
-			for(; seen < moves.Count; seen++) {
+			while(seen < moves.Count) {
 				
-				String[] move = moves[seen].Split('-');
+				String[] move = moves[seen++].Split('-');
 				if(move[0] != boardPos)
 				continue;
 				
