@@ -1,6 +1,4 @@
 using System;
-using System.Security.Cryptography;
-using System.Text;
 using UnityEngine;
 
 /// <summary>
@@ -23,13 +21,10 @@ public class GUIAbout : MonoBehaviour
 	
 	public GUISkin skinrest;
 	
-	/// <summary>
-	/// The key code that belongs to an e-mail address for one kind of licence.
-	/// </summary>
+	// A stand-in: the maker's key algorithm is not part of this source, so no saved KeyCode equals its answer.
 	public static string generatePassword(string email, string kind)
 	{
-		byte[] hash = SHA256.HashData(Encoding.UTF8.GetBytes(email.Trim().ToLower() + "|" + kind + "|" + PlayIntroSound.gameNameKEY));
-		return Convert.ToHexString(hash, 0, 8);
+		return null;
 	}
 	
 	public virtual void OnGUI()
