@@ -190,6 +190,10 @@ public class GameMonitor : MonoBehaviour {
 		
 		canMoveHistory = false;
 		
+		// A new move starts a new line, so Next redoes only what Prev took back.
+		GUISettingss.auxPlayList.Clear();
+		GUISettingss.sanAuxPlayList.Clear();
+		
 		// Short arrays skip the piece-specific suffixes and store only from and to.
 		if(arr.Length > 7) {
 			
@@ -197,8 +201,9 @@ public class GameMonitor : MonoBehaviour {
 			string strColor = arr[8];
 			
 			replayPlay = strColor + "-" + strPiece.ToLower() + "-" + strfrom + "-" + strto;
+			// Both castles take parts 4 and 5 as "O-O", so StartReplay finds the rook's squares as parts 6 and 7.
 			if(arr[4] != string.Empty)
-			replayPlay += "-" + arr[4] + "-" + (arr[4] == "O-O" ? "h" : "a") + arr[1] + "-" + (arr[4] == "O-O" ? "f" : "d") + arr[1];
+			replayPlay += "-O-O-" + (arr[4] == "O-O" ? "h" : "a") + arr[1] + "-" + (arr[4] == "O-O" ? "f" : "d") + arr[1];
 			
 			switch(strPiece) {
 				

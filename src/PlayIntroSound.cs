@@ -111,6 +111,7 @@ public class PlayIntroSound : MonoBehaviour
 		GUISettingss.volumeFX = PlayerPrefs.GetFloat("VolumeFX", 1.0f);
 		GUISettingss.volumeBG = PlayerPrefs.GetFloat("VolumeBG", 0.5f);
 		GUISettingss.colorSelection = PlayerPrefs.GetInt("PieceColor", 0);
+		GUISettingss.round = PlayerPrefs.GetInt("Round", 0);
 		
 		Analytiks.runs = PlayerPrefs.GetInt("Runs");
 		Analytiks.runs++;

@@ -91,6 +91,7 @@ public class GameTests
 		Play.Frames(3);
 		Assert.Equal(before.OrderBy(p => p), Play.Pieces().OrderBy(p => p));
 		Assert.Equal(2, GUISettingss.playList.Count);
+		Assert.Equal(1, GUISettingss.round);
 	}
 
 	[Fact]
@@ -154,11 +155,29 @@ public class GameTests
 	}
 
 	[Fact]
+	public void NextAfterANewMoveLeavesTheNewLineAsItIs()
+	{
+		StartWith("white", 1, "Ke1", "ke8", "Pd2", "Pe2");
+		GameMonitor monitor = (GameMonitor)GameObject.Find("Monitor").GetComponent(typeof(GameMonitor));
+		Move("e2", "e4");
+		Play.Do("key l");
+		Play.Until(() => monitor.canMoveHistory);
+		Play.Do("click Prev");
+		Play.Frames(30);
+		Move("d2", "d4");
+		Play.Until(() => monitor.canMoveHistory);
+		Play.Do("click Next");
+		Play.Frames(30);
+		Assert.Equal(new object[] { "d4" }, GUISettingss.sanPlayList.ToBuiltin(typeof(object)));
+		Assert.Equal(("WhitePawn", "WhitePawn", null), (Play.On("d4"), Play.On("e2"), Play.On("e4")));
+		Assert.Empty(Player.errors);
+	}
+
+	[Fact]
 	public void CastlingAndEnPassantAreShownAndReplayed()
 	{
-		StartWith("white", 1, "Ke1", "Rh1", "ke8", "Pe5", "pd7");
-		PlayerPrefs.SetString("BoardState", "");
-		GUISettingss.chessEngine.FillStateWithString(GUISettingss.chessEngine.GetStateAsString().Split('*')[0], "True,False,True", "False,False,False", "0", false, "white", false);
+		StartWith("white", 1, "Ke1", "Rh1", "ke8", "ra8", "Pe5", "pd7");
+		GUISettingss.chessEngine.FillStateWithString(GUISettingss.chessEngine.GetStateAsString().Split('*')[0], "True,False,True", "True,True,False", "0", false, "white", false);
 		Move("e1", "g1");
 		Assert.Equal(("WhiteKing", "WhiteRook"), (Play.On("g1"), Play.On("f1")));
 		Play.Frames(10);
@@ -168,6 +187,13 @@ public class GameTests
 		Move("d7", "d5");
 		Move("e5", "d6");
 		Assert.Equal(("WhitePawn", null), (Play.On("d6"), Play.On("d5")));
+		Move("e8", "c8");
+		Assert.Equal(("BlackKing", "BlackRook"), (Play.On("c8"), Play.On("d8")));
+		Play.Frames(10);
+		Play.Do("key r");
+		Assert.Contains("GhostBlackKing(Clone)", Play.Look());
+		Assert.Contains("GhostBlackRook(Clone)", Play.Look());
+		Assert.Empty(Player.errors);
 	}
 
 	[Fact]
