@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading;
 
 /// <summary>
-/// The rules and the computer player. The position is a 10x12 mailbox (idx = 91 - 10*rank + file, 99 off the
+/// The rules and the computer player. The position is a 10x12 mailbox (index = 91 - 10*rank + file, 99 off the
 /// board, white positive, type = |code|/10) followed by a few state slots; every move makes a new array, so the
 /// history is the list of earlier arrays and the search works on its own copies.
 /// </summary>
@@ -29,200 +29,196 @@ public class ChessClassicEngine {
 
 	// State slots after the 120 squares: en passant square, castling bits (1 white king, 2 a1 rook, 4 h1 rook,
 	// 8/16/32 the same for black), side to move, idle half-moves, the kings' squares, and (in history) the move made.
-	const int EP = 120, CS = 121, SD = 122, ID = 123, WK = 124, BK = 125, MV = 126, N = 127;
-	const int MATE = 100000, INF = 1000000;
-	const string Lt = "  NBR   QK";
-	static readonly string[] W = { "", "pawn", "knight", "bishop", "rook", "", "", "", "queen", "king" };
-	static readonly int[] V = { 0, 100, 320, 330, 500, 0, 0, 0, 900, 0 };
+	const int EnPassantSlot = 120, CastlingSlot = 121, SideSlot = 122, IdleSlot = 123, WhiteKingSlot = 124, BlackKingSlot = 125, MoveSlot = 126, PositionSize = 127;
+	const int Mate = 100000, Infinity = 1000000;
+	const string PieceLetters = "  NBR   QK";
+	static readonly string[] PieceNames = { "", "pawn", "knight", "bishop", "rook", "", "", "", "queen", "king" };
+	static readonly int[] PieceValues = { 0, 100, 320, 330, 500, 0, 0, 0, 900, 0 };
 	static readonly int[] SetIndex = { 0, 1, 3, 4, 2, 0, 0, 0, 5, 6 };
-	static readonly int[] R0 = { 41, 21, 31, 80, 90, 32, 22, 42 };
-	static readonly int[] NO = { -21, -19, -12, -8, 8, 12, 19, 21 }, KO = { -11, -10, -9, -1, 1, 9, 10, 11 };
-	static readonly int[] BO = { -11, -9, 9, 11 }, RO = { -10, -1, 1, 10 }, PR = { 8, 4, 3, 2 };
+	static readonly int[] BackRankPieces = { 41, 21, 31, 80, 90, 32, 22, 42 };
+	static readonly int[] KnightOffsets = { -21, -19, -12, -8, 8, 12, 19, 21 }, KingOffsets = { -11, -10, -9, -1, 1, 9, 10, 11 };
+	static readonly int[] BishopOffsets = { -11, -9, 9, 11 }, RookOffsets = { -10, -1, 1, 10 }, PromotionTypes = { 8, 4, 3, 2 };
 
-	int[] pos;
-	readonly List<int[]> hist = new List<int[]>();
-	int pending;
+	int[] position;
+	readonly List<int[]> history = new List<int[]>();
+	int pendingPromotion;
 
 	// Search state, used by the search thread only.
-	readonly int[][] B = Bufs(N), ML = Bufs(256), SC = Bufs(256);
-	readonly int[] killer = new int[64];
-	Stopwatch sw;
-	bool abort, lim;
-	int nodes, rootBest;
+	readonly int[][] searchBoards = NewBuffers(PositionSize), moveLists = NewBuffers(256), moveScores = NewBuffers(256);
+	readonly int[] killerMoves = new int[64];
+	Stopwatch stopwatch;
+	bool abort, timeLimited;
+	int nodes, rootBestMove;
 	volatile bool stop;
-	Thread th;
+	Thread searchThread;
 
 	public ChessClassicEngine () {
 		Restart();
 	}
 
-	static int[][] Bufs (int n) {
-		int[][] a = new int[64][];
-		for (int i = 0; i < 64; i++) a[i] = new int[n];
-		return a;
+	static int[][] NewBuffers (int length) {
+		int[][] buffers = new int[64][];
+		for (int i = 0; i < 64; i++) buffers[i] = new int[length];
+		return buffers;
 	}
-
-	// ---- public interface
 
 	public void Restart () {
 		GameTurn = myColor == "computerWhite" ? myColor : "white";
-		Reset(Initial());
+		Reset(InitialPosition());
 	}
 
 	// A pawn on the last rank waits for PromotePlayerPawn (the board keeps it on its square meanwhile).
-	public bool IsPromoting { get { return pending != 0; } }
+	public bool IsPromoting { get { return pendingPromotion != 0; } }
 
 	public int GetPieceAt (int file, int rank) {
-		int v = pos[91 - 10 * rank + file];
-		return v == 0 ? 0 : SetIndex[Math.Abs(v) / 10] + (v < 0 ? 6 : 0);
+		int code = position[91 - 10 * rank + file];
+		return code == 0 ? 0 : SetIndex[Math.Abs(code) / 10] + (code < 0 ? 6 : 0);
 	}
 
 	public bool IsSquareValid (string sq) {
-		return Mine() && pos[Idx(sq)] * pos[SD] > 0;
+		return IsPlayersTurn() && position[SquareIndex(sq)] * position[SideSlot] > 0;
 	}
 
 	public bool IsDestinationValid (string from, string to) {
-		if (!Mine()) return false;
-		int k = Idx(from) | Idx(to) << 7;
-		return Legal().Any(x => (x & 16383) == k);
+		if (!IsPlayersTurn()) return false;
+		int key = SquareIndex(from) | SquareIndex(to) << 7;
+		return LegalMoves().Any(move => (move & 16383) == key);
 	}
 
 	public bool IsPlayValid (string s) {
-		string[] a = s.Split('-');
-		return a[1] == GameTurn && W[Math.Abs(pos[Idx(a[2])]) / 10] == a[0] && IsDestinationValid(a[2], a[3]);
+		string[] parts = s.Split('-');
+		return parts[1] == GameTurn && PieceNames[Math.Abs(position[SquareIndex(parts[2])]) / 10] == parts[0] && IsDestinationValid(parts[2], parts[3]);
 	}
 
 	public void PutMove (string from, string to, string promotion, bool remote) {
-		if (pending != 0 || Side() == 0) return;
-		pos[SD] = Side();
-		int k = Idx(from) | Idx(to) << 7, m = Legal().FirstOrDefault(x => (x & 16383) == k);
-		if (m == 0) return;
-		if (m >> 14 == 0) {
-			Commit(m, false, true);
+		if (pendingPromotion != 0 || SideToMove() == 0) return;
+		position[SideSlot] = SideToMove();
+		int key = SquareIndex(from) | SquareIndex(to) << 7, move = LegalMoves().FirstOrDefault(candidate => (candidate & 16383) == key);
+		if (move == 0) return;
+		if (move >> 14 == 0) {
+			Commit(move, false, true);
 			return;
 		}
 		// A promotion: the pawn moves on the board view, the engine waits for the piece.
-		Journal(m);
-		pending = k;
+		Journal(move);
+		pendingPromotion = key;
 		remotePromotion = remote ? promotion ?? "queen" : null;
 	}
 
 	public void PromotePlayerPawn (string s) {
-		if (pending == 0) return;
-		int m = pending | Array.IndexOf(W, s.Split('-')[1]) << 14;
-		pending = 0;
+		if (pendingPromotion == 0) return;
+		int move = pendingPromotion | Array.IndexOf(PieceNames, s.Split('-')[1]) << 14;
+		pendingPromotion = 0;
 		remotePromotion = null;
-		Commit(m, false, false);
+		Commit(move, false, false);
 	}
 
 	public void CalculateMyMove () {
-		if (!IsFinished || pending != 0 || !GameTurn.StartsWith("computer")) return;
+		if (!IsFinished || pendingPromotion != 0 || !GameTurn.StartsWith("computer")) return;
 		IsFinished = false;
 		stop = false;
-		pos[SD] = Side();
-		int[] p = (int[])pos.Clone();
-		th = new Thread(() => {
-			int m = Think(p);
-			if (!stop && m != 0) Commit(m, true, true);
+		position[SideSlot] = SideToMove();
+		int[] snapshot = (int[])position.Clone();
+		searchThread = new Thread(() => {
+			int move = Think(snapshot);
+			if (!stop && move != 0) Commit(move, true, true);
 			IsFinished = true;
 		});
-		th.IsBackground = true;
-		th.Start();
+		searchThread.IsBackground = true;
+		searchThread.Start();
 	}
 
 	public void StopThread () {
 		stop = true;
-		if (th != null) th.Join();
+		if (searchThread != null) searchThread.Join();
 	}
 
 	public bool ValidateEnPassant (string from, string piece, string color, string to) {
-		if (hist.Count == 0) return false;
-		int[] h = hist[hist.Count - 1];
-		int m = h[MV], t = Idx(to);
-		return (m & 127) == Idx(from) && (m >> 7 & 127) == t && Math.Abs(h[m & 127]) / 10 == 1 && t == h[EP];
+		if (history.Count == 0) return false;
+		int[] previous = history[history.Count - 1];
+		int move = previous[MoveSlot], target = SquareIndex(to);
+		return (move & 127) == SquareIndex(from) && (move >> 7 & 127) == target && Math.Abs(previous[move & 127]) / 10 == 1 && target == previous[EnPassantSlot];
 	}
 
 	public void UndoHistoricMove (string entry, bool whiteToMove) {
-		if (hist.Count == 0) Rebuild(entry);
-		if (hist.Count == 0) return;
-		int[] h = hist[hist.Count - 1];
-		hist.RemoveAt(hist.Count - 1);
-		int m = h[MV], f = m & 127, t = m >> 7 & 127, s = Math.Sign(h[f]), ty = Math.Abs(h[f]) / 10, pr = m >> 14;
+		if (history.Count == 0) Rebuild(entry);
+		if (history.Count == 0) return;
+		int[] previous = history[history.Count - 1];
+		history.RemoveAt(history.Count - 1);
+		int move = previous[MoveSlot], from = move & 127, to = move >> 7 & 127, side = Math.Sign(previous[from]), type = Math.Abs(previous[from]) / 10, promotion = move >> 14;
 		// A promoted piece is removed and its pawn comes back through restorePawnPiece.
-		Add(Sq(t) + "-" + (pr > 0 ? "" : Sq(f)));
-		if (ty == 9 && Math.Abs(t - f) == 2) Add(t > f ? Sq(t - 1) + "-" + Sq(t + 1) : Sq(t + 1) + "-" + Sq(t - 2));
-		if (pr > 0) restorePawnPiece = Col(s) + "-pawn-" + Sq(f);
-		if (h[t] != 0) restorePiece = Col(-s) + "-" + W[Math.Abs(h[t]) / 10] + "-" + Sq(t);
-		else if (ty == 1 && t == h[EP]) restorePawnPiece = Col(-s) + "-pawn-" + Sq(t + 10 * s);
-		pos = h;
-		pending = 0;
+		AddBoardMove(SquareName(to) + "-" + (promotion > 0 ? "" : SquareName(from)));
+		if (type == 9 && Math.Abs(to - from) == 2) AddBoardMove(to > from ? SquareName(to - 1) + "-" + SquareName(to + 1) : SquareName(to + 1) + "-" + SquareName(to - 2));
+		if (promotion > 0) restorePawnPiece = ColorName(side) + "-pawn-" + SquareName(from);
+		if (previous[to] != 0) restorePiece = ColorName(-side) + "-" + PieceNames[Math.Abs(previous[to]) / 10] + "-" + SquareName(to);
+		else if (type == 1 && to == previous[EnPassantSlot]) restorePawnPiece = ColorName(-side) + "-pawn-" + SquareName(to + 10 * side);
+		position = previous;
+		pendingPromotion = 0;
 		GameTurn = TurnOf(whiteToMove ? 1 : -1);
 		Sync();
 	}
 
 	public void RedoHistoricMove (string entry, bool whiteToMove) {
-		int m = EntryMove(entry), s = Math.Sign(pos[m & 127]);
-		Do(m, true);
-		Finish(s);
+		int move = EntryMove(entry), side = Math.Sign(position[move & 127]);
+		ApplyMove(move, true);
+		Finish(side);
 	}
 
 	public string GetStateAsString () {
-		return string.Join(",", pos.Take(120).Select(x => x.ToString(System.Globalization.CultureInfo.InvariantCulture))) + "*" + Flags(1) + "*" + Flags(8);
+		return string.Join(",", position.Take(120).Select(code => code.ToString(System.Globalization.CultureInfo.InvariantCulture))) + "*" + CastlingFlags(1) + "*" + CastlingFlags(8);
 	}
 
 	public void FillStateWithString (string board, string whiteCastling, string blackCastling, string passant, bool check, string turn, bool againstComputer) {
-		int[] p = new int[N];
-		string[] v = board.Split(','), c = (whiteCastling + "," + blackCastling).Split(',');
+		int[] restored = new int[PositionSize];
+		string[] codes = board.Split(','), castling = (whiteCastling + "," + blackCastling).Split(',');
 		for (int i = 0; i < 120; i++) {
-			p[i] = int.Parse(v[i], System.Globalization.CultureInfo.InvariantCulture);
-			if (p[i] == 90) p[WK] = i;
-			if (p[i] == -90) p[BK] = i;
+			restored[i] = int.Parse(codes[i], System.Globalization.CultureInfo.InvariantCulture);
+			if (restored[i] == 90) restored[WhiteKingSlot] = i;
+			if (restored[i] == -90) restored[BlackKingSlot] = i;
 		}
-		for (int i = 0; i < 6; i++) if (c[i] == "True") p[CS] |= 1 << i;
-		p[EP] = sbyte.Parse(passant);
-		p[SD] = turn.EndsWith("lack") || turn.StartsWith("White") ? -1 : 1;
+		for (int i = 0; i < 6; i++) if (castling[i] == "True") restored[CastlingSlot] |= 1 << i;
+		restored[EnPassantSlot] = sbyte.Parse(passant);
+		restored[SideSlot] = turn.EndsWith("lack") || turn.StartsWith("White") ? -1 : 1;
 		isAgainstComputer = againstComputer;
 		myColor = againstComputer ? (GUISettingss.colorSelection == 0 ? "computerBlack" : "computerWhite") : "";
 		GameTurn = turn;
-		Reset(p);
+		Reset(restored);
 	}
 
 	public string[] UpdateBoardFromMoves (string[] sanMoves) {
-		List<string> r = new List<string>();
-		foreach (string x in sanMoves) {
-			int m = ParseSan(x), f = m & 127, t = m >> 7 & 127, s = Math.Sign(pos[f]), ty = Math.Abs(pos[f]) / 10;
-			bool ep = ty == 1 && t == pos[EP];
-			Do(m, false);
-			int e = Finish(s);
-			r.Add(Sq(f) + Sq(t) + (ty == 9 && Math.Abs(t - f) == 2 ? (t > f ? "O-O" : "O-O-O")
-				: ty == 1 && !ep ? (e == 2 ? "#" : m >> 14 > 0 ? "=" + Lt[m >> 14] : "") : ""));
+		List<string> entries = new List<string>();
+		foreach (string san in sanMoves) {
+			int move = ParseSan(san), from = move & 127, to = move >> 7 & 127, side = Math.Sign(position[from]), type = Math.Abs(position[from]) / 10;
+			bool enPassant = type == 1 && to == position[EnPassantSlot];
+			ApplyMove(move, false);
+			int result = Finish(side);
+			entries.Add(SquareName(from) + SquareName(to) + (type == 9 && Math.Abs(to - from) == 2 ? (to > from ? "O-O" : "O-O-O")
+				: type == 1 && !enPassant ? (result == 2 ? "#" : move >> 14 > 0 ? "=" + PieceLetters[move >> 14] : "") : ""));
 		}
-		return r.ToArray();
+		return entries.ToArray();
 	}
 
-	// ---- game bookkeeping
-
-	int[] Initial () {
-		int[] p = new int[N];
-		for (int i = 0; i < 120; i++) p[i] = i < 20 || i > 99 || i % 10 == 0 || i % 10 == 9 ? 99 : 0;
-		for (int f = 0; f < 8; f++) {
-			p[91 + f] = R0[f];
-			p[21 + f] = -R0[f];
-			p[81 + f] = 11 + f;
-			p[31 + f] = -11 - f;
+	int[] InitialPosition () {
+		int[] start = new int[PositionSize];
+		for (int i = 0; i < 120; i++) start[i] = i < 20 || i > 99 || i % 10 == 0 || i % 10 == 9 ? 99 : 0;
+		for (int file = 0; file < 8; file++) {
+			start[91 + file] = BackRankPieces[file];
+			start[21 + file] = -BackRankPieces[file];
+			start[81 + file] = 11 + file;
+			start[31 + file] = -11 - file;
 		}
-		p[CS] = 63;
-		p[SD] = 1;
-		p[WK] = 95;
-		p[BK] = 25;
-		return p;
+		start[CastlingSlot] = 63;
+		start[SideSlot] = 1;
+		start[WhiteKingSlot] = 95;
+		start[BlackKingSlot] = 25;
+		return start;
 	}
 
-	void Reset (int[] p) {
-		pos = p;
-		hist.Clear();
+	void Reset (int[] newPosition) {
+		position = newPosition;
+		history.Clear();
 		lock (boardMoves) boardMoves.Clear();
-		pending = 0;
+		pendingPromotion = 0;
 		remotePromotion = null;
 		restorePiece = restorePawnPiece = "";
 		gameMove = myGameMove = null;
@@ -231,329 +227,325 @@ public class ChessClassicEngine {
 
 	// With no history (a game restored at start), the moves so far are replayed from sanPlayList.
 	void Rebuild (string entry) {
-		int[] keep = pos;
+		int[] keep = position;
 		try {
-			pos = Initial();
-			for (int i = 0; i < GUISettingss.sanPlayList.Count; i++) Do(ParseSan((string)GUISettingss.sanPlayList[i]), false);
-			Do(EntryMove(entry), false);
-			if (!pos.Take(120).SequenceEqual(keep.Take(120))) throw new InvalidOperationException();
+			position = InitialPosition();
+			for (int i = 0; i < GUISettingss.sanPlayList.Count; i++) ApplyMove(ParseSan((string)GUISettingss.sanPlayList[i]), false);
+			ApplyMove(EntryMove(entry), false);
+			if (!position.Take(120).SequenceEqual(keep.Take(120))) throw new InvalidOperationException();
 		} catch (Exception) {
-			pos = keep;
-			hist.Clear();
+			position = keep;
+			history.Clear();
 		}
 	}
 
 	// A move of a person or of the computer: SAN, board, end of game, the move array, the turn.
-	void Commit (int m, bool computer, bool journal) {
-		int f = m & 127, t = m >> 7 & 127, pr = m >> 14, s = Math.Sign(pos[f]), ty = Math.Abs(pos[f]) / 10;
-		bool ep = ty == 1 && t == pos[EP];
-		string san = San(m), a = Sq(f), b = Sq(t), w = W[ty];
-		Do(m, journal);
-		int r = Finish(s);
+	void Commit (int move, bool computer, bool journal) {
+		int from = move & 127, to = move >> 7 & 127, promotion = move >> 14, side = Math.Sign(position[from]), type = Math.Abs(position[from]) / 10;
+		bool enPassant = type == 1 && to == position[EnPassantSlot];
+		string san = San(move), fromName = SquareName(from), toName = SquareName(to), pieceName = PieceNames[type];
+		ApplyMove(move, journal);
+		int result = Finish(side);
 		// A pawn's mate, promotion or not, gets its '#' from GameMonitor (but for en passant).
-		GUISettingss.sanPlayList.Push(san + (r == 1 ? "+" : r == 2 && (ty != 1 || ep) ? "#" : ""));
-		string[] arr = { a.Substring(0, 1), a.Substring(1), b.Substring(0, 1), b.Substring(1),
-			ty == 9 && Math.Abs(t - f) == 2 ? (t > f ? "O-O" : "O-O-O") : "", pr > 0 ? GUISettingss.kPiece : "",
-			pr > 0 ? Lt[pr].ToString() : "", char.ToUpper(w[0]) + w.Substring(1), Col(s), "y" };
-		if (computer) myGameMove = arr;
-		else gameMove = arr;
+		GUISettingss.sanPlayList.Push(san + (result == 1 ? "+" : result == 2 && (type != 1 || enPassant) ? "#" : ""));
+		string[] moveArray = { fromName.Substring(0, 1), fromName.Substring(1), toName.Substring(0, 1), toName.Substring(1),
+			type == 9 && Math.Abs(to - from) == 2 ? (to > from ? "O-O" : "O-O-O") : "", promotion > 0 ? GUISettingss.kPiece : "",
+			promotion > 0 ? PieceLetters[promotion].ToString() : "", char.ToUpper(pieceName[0]) + pieceName.Substring(1), ColorName(side), "y" };
+		if (computer) myGameMove = moveArray;
+		else gameMove = moveArray;
 	}
 
-	void Do (int m, bool journal) {
-		if (journal) Journal(m);
-		int[] q = new int[N];
-		Make(pos, m, q);
-		pos[MV] = m;
-		hist.Add(pos);
-		pos = q;
+	void ApplyMove (int move, bool journal) {
+		if (journal) Journal(move);
+		int[] next = new int[PositionSize];
+		MakeMove(position, move, next);
+		position[MoveSlot] = move;
+		history.Add(position);
+		position = next;
 		Sync();
 	}
 
-	// Sets GameTurn after side s moved; returns 0, 1 check, 2 mate, 3 stalemate.
-	int Finish (int s) {
-		int r = Legal().Count == 0 ? (InCheck ? 2 : 3) : InCheck ? 1 : 0;
-		GameTurn = r == 2 ? (s > 0 ? "White-Wins" : "Black-Wins") : r == 3 || pos[ID] >= 100 ? "Draw" : TurnOf(-s);
-		return r;
+	// Sets GameTurn after side moved; returns 0, 1 check, 2 mate, 3 stalemate.
+	int Finish (int side) {
+		int result = LegalMoves().Count == 0 ? (InCheck ? 2 : 3) : InCheck ? 1 : 0;
+		GameTurn = result == 2 ? (side > 0 ? "White-Wins" : "Black-Wins") : result == 3 || position[IdleSlot] >= 100 ? "Draw" : TurnOf(-side);
+		return result;
 	}
 
-	void Journal (int m) {
-		int f = m & 127, t = m >> 7 & 127, s = Math.Sign(pos[f]), ty = Math.Abs(pos[f]) / 10;
-		int c = pos[t] != 0 ? t : ty == 1 && t == pos[EP] ? t + 10 * s : 0;
-		if (c != 0) Add(Sq(c) + "-");
-		Add(Sq(f) + "-" + Sq(t));
-		if (ty == 9 && Math.Abs(t - f) == 2) Add(t > f ? Sq(t + 1) + "-" + Sq(t - 1) : Sq(t - 2) + "-" + Sq(t + 1));
+	void Journal (int move) {
+		int from = move & 127, to = move >> 7 & 127, side = Math.Sign(position[from]), type = Math.Abs(position[from]) / 10;
+		int captured = position[to] != 0 ? to : type == 1 && to == position[EnPassantSlot] ? to + 10 * side : 0;
+		if (captured != 0) AddBoardMove(SquareName(captured) + "-");
+		AddBoardMove(SquareName(from) + "-" + SquareName(to));
+		if (type == 9 && Math.Abs(to - from) == 2) AddBoardMove(to > from ? SquareName(to + 1) + "-" + SquareName(to - 1) : SquareName(to - 2) + "-" + SquareName(to + 1));
 	}
 
-	void Add (string s) {
-		lock (boardMoves) boardMoves.Add(s);
+	void AddBoardMove (string change) {
+		lock (boardMoves) boardMoves.Add(change);
 	}
 
 	void Sync () {
-		passantSquare = (sbyte)pos[EP];
-		IdleMoveCounter = pos[ID];
-		int k = Attacked(pos, pos[WK], -1) ? pos[WK] : Attacked(pos, pos[BK], 1) ? pos[BK] : 0;
-		InCheck = k > 0;
-		checkedSquare = k > 0 ? Sq(k) : "";
+		passantSquare = (sbyte)position[EnPassantSlot];
+		IdleMoveCounter = position[IdleSlot];
+		int checkedKing = Attacked(position, position[WhiteKingSlot], -1) ? position[WhiteKingSlot] : Attacked(position, position[BlackKingSlot], 1) ? position[BlackKingSlot] : 0;
+		InCheck = checkedKing > 0;
+		checkedSquare = checkedKing > 0 ? SquareName(checkedKing) : "";
 	}
 
-	bool Mine () {
-		if (pending != 0 || GameTurn != "white" && GameTurn != "black") return false;
-		pos[SD] = Side();
+	bool IsPlayersTurn () {
+		if (pendingPromotion != 0 || GameTurn != "white" && GameTurn != "black") return false;
+		position[SideSlot] = SideToMove();
 		return true;
 	}
 
-	int Side () {
+	int SideToMove () {
 		return GameTurn.EndsWith("hite") ? 1 : GameTurn.EndsWith("lack") ? -1 : 0;
 	}
 
-	string TurnOf (int s) {
-		return myColor.Length > 0 && (s > 0) == myColor.EndsWith("hite") ? myColor : Col(s);
+	string TurnOf (int side) {
+		return myColor.Length > 0 && (side > 0) == myColor.EndsWith("hite") ? myColor : ColorName(side);
 	}
 
-	string Flags (int k) {
-		int c = pos[CS];
-		return ((c & k) != 0) + "," + ((c & k * 2) != 0) + "," + ((c & k * 4) != 0);
+	string CastlingFlags (int kingBit) {
+		int castling = position[CastlingSlot];
+		return ((castling & kingBit) != 0) + "," + ((castling & kingBit * 2) != 0) + "," + ((castling & kingBit * 4) != 0);
 	}
 
-	static string Col (int s) {
-		return s > 0 ? "white" : "black";
+	static string ColorName (int side) {
+		return side > 0 ? "white" : "black";
 	}
 
-	static string Sq (int i) {
-		return "" + (char)(96 + i % 10) + (10 - i / 10);
+	static string SquareName (int index) {
+		return "" + (char)(96 + index % 10) + (10 - index / 10);
 	}
 
-	static int Idx (string s) {
-		return 91 + s[0] - 'a' - 10 * (s[1] - '1');
+	static int SquareIndex (string name) {
+		return 91 + name[0] - 'a' - 10 * (name[1] - '1');
 	}
 
-	List<int> Legal () {
-		List<int> r = new List<int>();
-		int[] a = new int[256], q = new int[N];
-		int n = Gen(pos, a, false);
-		for (int i = 0; i < n; i++) if (Make(pos, a[i], q)) r.Add(a[i]);
-		return r;
+	List<int> LegalMoves () {
+		List<int> legal = new List<int>();
+		int[] candidates = new int[256], next = new int[PositionSize];
+		int count = GenerateMoves(position, candidates, false);
+		for (int i = 0; i < count; i++) if (MakeMove(position, candidates[i], next)) legal.Add(candidates[i]);
+		return legal;
 	}
 
-	string San (int m) {
-		int f = m & 127, t = m >> 7 & 127, pr = m >> 14, ty = Math.Abs(pos[f]) / 10;
-		if (ty == 9 && Math.Abs(t - f) == 2) return t > f ? "O-O" : "O-O-O";
-		bool c = pos[t] != 0 || ty == 1 && t == pos[EP];
-		string a = Sq(f);
-		if (ty == 1) return (c ? a.Substring(0, 1) + "x" : "") + Sq(t) + (pr > 0 ? "=" + Lt[pr] : "");
+	string San (int move) {
+		int from = move & 127, to = move >> 7 & 127, promotion = move >> 14, type = Math.Abs(position[from]) / 10;
+		if (type == 9 && Math.Abs(to - from) == 2) return to > from ? "O-O" : "O-O-O";
+		bool capture = position[to] != 0 || type == 1 && to == position[EnPassantSlot];
+		string fromName = SquareName(from);
+		if (type == 1) return (capture ? fromName.Substring(0, 1) + "x" : "") + SquareName(to) + (promotion > 0 ? "=" + PieceLetters[promotion] : "");
 		bool any = false, file = false, rank = false;
-		foreach (int x in Legal()) {
-			string g = Sq(x & 127);
-			if ((x >> 7 & 127) == t && g != a && Math.Abs(pos[x & 127]) / 10 == ty) {
+		foreach (int other in LegalMoves()) {
+			string otherName = SquareName(other & 127);
+			if ((other >> 7 & 127) == to && otherName != fromName && Math.Abs(position[other & 127]) / 10 == type) {
 				any = true;
-				file |= g[0] == a[0];
-				rank |= g[1] == a[1];
+				file |= otherName[0] == fromName[0];
+				rank |= otherName[1] == fromName[1];
 			}
 		}
-		return Lt[ty] + (!any ? "" : !file ? a.Substring(0, 1) : !rank ? a.Substring(1) : a) + (c ? "x" : "") + Sq(t);
+		return PieceLetters[type] + (!any ? "" : !file ? fromName.Substring(0, 1) : !rank ? fromName.Substring(1) : fromName) + (capture ? "x" : "") + SquareName(to);
 	}
 
-	int ParseSan (string s) {
-		s = s.TrimEnd('+', '#', '!', '?').Replace('0', 'O');
-		List<int> l = Legal();
-		if (s.StartsWith("O-O")) {
-			int k = pos[SD] > 0 ? 95 : 25, to = s == "O-O-O" ? k - 2 : k + 2;
-			return l.First(x => x == (k | to << 7));
+	int ParseSan (string san) {
+		san = san.TrimEnd('+', '#', '!', '?').Replace('0', 'O');
+		List<int> legal = LegalMoves();
+		if (san.StartsWith("O-O")) {
+			int king = position[SideSlot] > 0 ? 95 : 25, kingTarget = san == "O-O-O" ? king - 2 : king + 2;
+			return legal.First(candidate => candidate == (king | kingTarget << 7));
 		}
-		int ty = "KQRBN".IndexOf(s[0]) >= 0 ? Lt.IndexOf(s[0]) : 1, pr = 0, e = s.IndexOf('=');
-		if (e > 0) {
-			pr = Lt.IndexOf(s[e + 1]);
-			s = s.Substring(0, e);
-		} else if (ty == 1 && "QRBN".IndexOf(s[s.Length - 1]) >= 0) {
-			pr = Lt.IndexOf(s[s.Length - 1]);
-			s = s.Substring(0, s.Length - 1);
+		int type = "KQRBN".IndexOf(san[0]) >= 0 ? PieceLetters.IndexOf(san[0]) : 1, promotion = 0, equalsSign = san.IndexOf('=');
+		if (equalsSign > 0) {
+			promotion = PieceLetters.IndexOf(san[equalsSign + 1]);
+			san = san.Substring(0, equalsSign);
+		} else if (type == 1 && "QRBN".IndexOf(san[san.Length - 1]) >= 0) {
+			promotion = PieceLetters.IndexOf(san[san.Length - 1]);
+			san = san.Substring(0, san.Length - 1);
 		}
-		int t = Idx(s.Substring(s.Length - 2));
-		string d = s.Substring(ty == 1 ? 0 : 1, s.Length - (ty == 1 ? 2 : 3)).Replace("x", "");
-		return l.First(x => (x >> 7 & 127) == t && x >> 14 == pr && Math.Abs(pos[x & 127]) / 10 == ty
-			&& d.All(ch => Sq(x & 127).IndexOf(ch) >= 0));
+		int to = SquareIndex(san.Substring(san.Length - 2));
+		string disambiguation = san.Substring(type == 1 ? 0 : 1, san.Length - (type == 1 ? 2 : 3)).Replace("x", "");
+		return legal.First(candidate => (candidate >> 7 & 127) == to && candidate >> 14 == promotion && Math.Abs(position[candidate & 127]) / 10 == type
+			&& disambiguation.All(mark => SquareName(candidate & 127).IndexOf(mark) >= 0));
 	}
 
 	// "e2e4", "e1g1O-O", "e7e8=Q" (a trailing mark tolerated); a promotion without its letter is a queen.
-	int EntryMove (string e) {
-		int k = Idx(e.Substring(0, 2)) | Idx(e.Substring(2, 2)) << 7, i = e.IndexOf('='), pr = i > 0 ? Lt.IndexOf(e[i + 1]) : 8;
-		return Legal().First(x => (x & 16383) == k && (x >> 14 == 0 || x >> 14 == pr));
+	int EntryMove (string entry) {
+		int key = SquareIndex(entry.Substring(0, 2)) | SquareIndex(entry.Substring(2, 2)) << 7, equalsSign = entry.IndexOf('='), promotion = equalsSign > 0 ? PieceLetters.IndexOf(entry[equalsSign + 1]) : 8;
+		return LegalMoves().First(candidate => (candidate & 16383) == key && (candidate >> 14 == 0 || candidate >> 14 == promotion));
 	}
 
-	// ---- rules on arrays (shared by the game and the search)
-
-	// The piece type of v if it belongs to side s, else 0.
-	static int T (int v, int s) {
-		return v != 99 && v * s > 0 ? v * s / 10 : 0;
+	// The piece type of code if it belongs to side, else 0.
+	static int TypeOf (int code, int side) {
+		return code != 99 && code * side > 0 ? code * side / 10 : 0;
 	}
 
-	static int Cm (int x) {
-		return x == 95 ? ~1 : x == 91 ? ~2 : x == 98 ? ~4 : x == 25 ? ~8 : x == 21 ? ~16 : x == 28 ? ~32 : -1;
+	static int CastlingMask (int square) {
+		return square == 95 ? ~1 : square == 91 ? ~2 : square == 98 ? ~4 : square == 25 ? ~8 : square == 21 ? ~16 : square == 28 ? ~32 : -1;
 	}
 
 	// A move is from | to << 7 | promotion type << 14. Returns false if it leaves the mover's king attacked.
-	static bool Make (int[] p, int m, int[] q) {
-		Array.Copy(p, q, N);
-		int f = m & 127, t = m >> 7 & 127, pr = m >> 14, v = p[f], s = v > 0 ? 1 : -1, ty = v * s / 10;
-		q[ID] = ty == 1 || p[t] != 0 ? 0 : p[ID] + 1;
-		if (ty == 1 && t == p[EP]) q[t + 10 * s] = 0;
-		q[EP] = ty == 1 && Math.Abs(t - f) == 20 ? (f + t) / 2 : 0;
-		if (ty == 9) {
-			q[s > 0 ? WK : BK] = t;
-			if (t - f == 2) { q[f + 1] = q[t + 1]; q[t + 1] = 0; q[CS] &= Cm(t + 1); }
-			if (f - t == 2) { q[f - 1] = q[t - 2]; q[t - 2] = 0; q[CS] &= Cm(t - 2); }
+	static bool MakeMove (int[] board, int move, int[] next) {
+		Array.Copy(board, next, PositionSize);
+		int from = move & 127, to = move >> 7 & 127, promotion = move >> 14, piece = board[from], side = piece > 0 ? 1 : -1, type = piece * side / 10;
+		next[IdleSlot] = type == 1 || board[to] != 0 ? 0 : board[IdleSlot] + 1;
+		if (type == 1 && to == board[EnPassantSlot]) next[to + 10 * side] = 0;
+		next[EnPassantSlot] = type == 1 && Math.Abs(to - from) == 20 ? (from + to) / 2 : 0;
+		if (type == 9) {
+			next[side > 0 ? WhiteKingSlot : BlackKingSlot] = to;
+			if (to - from == 2) { next[from + 1] = next[to + 1]; next[to + 1] = 0; next[CastlingSlot] &= CastlingMask(to + 1); }
+			if (from - to == 2) { next[from - 1] = next[to - 2]; next[to - 2] = 0; next[CastlingSlot] &= CastlingMask(to - 2); }
 		}
-		q[t] = pr > 0 ? s * (pr * 10 + v * s % 10) : v;
-		q[f] = 0;
-		q[CS] &= Cm(f) & Cm(t);
-		q[SD] = -s;
-		return !Attacked(q, q[s > 0 ? WK : BK], -s);
+		next[to] = promotion > 0 ? side * (promotion * 10 + piece * side % 10) : piece;
+		next[from] = 0;
+		next[CastlingSlot] &= CastlingMask(from) & CastlingMask(to);
+		next[SideSlot] = -side;
+		return !Attacked(next, next[side > 0 ? WhiteKingSlot : BlackKingSlot], -side);
 	}
 
-	// Is square sq attacked by side s.
-	static bool Attacked (int[] p, int sq, int s) {
-		if (T(p[sq + 9 * s], s) == 1 || T(p[sq + 11 * s], s) == 1) return true;
-		foreach (int o in NO) if (T(p[sq + o], s) == 2) return true;
-		foreach (int o in KO) {
-			if (T(p[sq + o], s) == 9) return true;
-			int x = sq + o, ty;
-			while (p[x] == 0) x += o;
-			ty = T(p[x], s);
-			if (ty == 8 || ty == (o == 1 || o == -1 || o == 10 || o == -10 ? 4 : 3)) return true;
+	// Is square attacked by side.
+	static bool Attacked (int[] board, int square, int side) {
+		if (TypeOf(board[square + 9 * side], side) == 1 || TypeOf(board[square + 11 * side], side) == 1) return true;
+		foreach (int offset in KnightOffsets) if (TypeOf(board[square + offset], side) == 2) return true;
+		foreach (int offset in KingOffsets) {
+			if (TypeOf(board[square + offset], side) == 9) return true;
+			int target = square + offset, type;
+			while (board[target] == 0) target += offset;
+			type = TypeOf(board[target], side);
+			if (type == 8 || type == (offset == 1 || offset == -1 || offset == 10 || offset == -10 ? 4 : 3)) return true;
 		}
 		return false;
 	}
 
-	// Pseudo-legal moves of the side to move into a; captures (and en passant) only when caps.
-	static int Gen (int[] p, int[] a, bool caps) {
-		int n = 0, s = p[SD];
-		for (int x = 21; x < 99; x++) {
-			int ty = T(p[x], s);
-			if (ty == 0) continue;
-			if (ty == 1) {
-				int u = x - 10 * s;
-				if (!caps && p[u] == 0) {
-					n = Pawn(a, n, x, u);
-					if (x / 10 == (s > 0 ? 8 : 3) && p[u - 10 * s] == 0) a[n++] = x | u - 10 * s << 7;
+	// Pseudo-legal moves of the side to move into moves; captures (and en passant) only when capturesOnly.
+	static int GenerateMoves (int[] board, int[] moves, bool capturesOnly) {
+		int count = 0, side = board[SideSlot];
+		for (int from = 21; from < 99; from++) {
+			int type = TypeOf(board[from], side);
+			if (type == 0) continue;
+			if (type == 1) {
+				int ahead = from - 10 * side;
+				if (!capturesOnly && board[ahead] == 0) {
+					count = AddPawnMoves(moves, count, from, ahead);
+					if (from / 10 == (side > 0 ? 8 : 3) && board[ahead - 10 * side] == 0) moves[count++] = from | ahead - 10 * side << 7;
 				}
-				for (int t = u - 1; t <= u + 1; t += 2)
-					if (T(p[t], -s) > 0 || t == p[EP]) n = Pawn(a, n, x, t);
+				for (int to = ahead - 1; to <= ahead + 1; to += 2)
+					if (TypeOf(board[to], -side) > 0 || to == board[EnPassantSlot]) count = AddPawnMoves(moves, count, from, to);
 				continue;
 			}
-			foreach (int o in ty == 2 ? NO : ty == 3 ? BO : ty == 4 ? RO : KO)
-				for (int t = x + o; ; t += o) {
-					int w = p[t];
-					if (w == 99 || w * s > 0) break;
-					if (w != 0 || !caps) a[n++] = x | t << 7;
-					if (w != 0 || ty == 2 || ty == 9) break;
+			foreach (int offset in type == 2 ? KnightOffsets : type == 3 ? BishopOffsets : type == 4 ? RookOffsets : KingOffsets)
+				for (int to = from + offset; ; to += offset) {
+					int occupant = board[to];
+					if (occupant == 99 || occupant * side > 0) break;
+					if (occupant != 0 || !capturesOnly) moves[count++] = from | to << 7;
+					if (occupant != 0 || type == 2 || type == 9) break;
 				}
-			if (ty == 9 && !caps && x == (s > 0 ? 95 : 25) && (p[CS] & (s > 0 ? 1 : 8)) != 0 && !Attacked(p, x, -s)) {
-				int k = s > 0 ? 1 : 8;
-				if ((p[CS] & k * 4) != 0 && p[x + 1] == 0 && p[x + 2] == 0 && T(p[x + 3], s) == 4 && !Attacked(p, x + 1, -s))
-					a[n++] = x | x + 2 << 7;
-				if ((p[CS] & k * 2) != 0 && p[x - 1] == 0 && p[x - 2] == 0 && p[x - 3] == 0 && T(p[x - 4], s) == 4 && !Attacked(p, x - 1, -s))
-					a[n++] = x | x - 2 << 7;
+			if (type == 9 && !capturesOnly && from == (side > 0 ? 95 : 25) && (board[CastlingSlot] & (side > 0 ? 1 : 8)) != 0 && !Attacked(board, from, -side)) {
+				int kingBit = side > 0 ? 1 : 8;
+				if ((board[CastlingSlot] & kingBit * 4) != 0 && board[from + 1] == 0 && board[from + 2] == 0 && TypeOf(board[from + 3], side) == 4 && !Attacked(board, from + 1, -side))
+					moves[count++] = from | from + 2 << 7;
+				if ((board[CastlingSlot] & kingBit * 2) != 0 && board[from - 1] == 0 && board[from - 2] == 0 && board[from - 3] == 0 && TypeOf(board[from - 4], side) == 4 && !Attacked(board, from - 1, -side))
+					moves[count++] = from | from - 2 << 7;
 			}
 		}
-		return n;
+		return count;
 	}
 
-	static int Pawn (int[] a, int n, int x, int t) {
-		if (t / 10 == 2 || t / 10 == 9) foreach (int pr in PR) a[n++] = x | t << 7 | pr << 14;
-		else a[n++] = x | t << 7;
-		return n;
+	static int AddPawnMoves (int[] moves, int count, int from, int to) {
+		if (to / 10 == 2 || to / 10 == 9) foreach (int promotion in PromotionTypes) moves[count++] = from | to << 7 | promotion << 14;
+		else moves[count++] = from | to << 7;
+		return count;
 	}
 
-	// ---- search
-
-	int Think (int[] p) {
-		sw = Stopwatch.StartNew();
+	int Think (int[] root) {
+		stopwatch = Stopwatch.StartNew();
 		int best = 0;
 		// Iterative deepening; past depth 1 a search longer than 4 s is dropped for the last finished one.
-		for (int d = 1; d <= treeDepth; d++) {
+		for (int depth = 1; depth <= treeDepth; depth++) {
 			abort = false;
-			lim = d > 1;
-			AB(p, d, -INF, INF, 0, best);
+			timeLimited = depth > 1;
+			AlphaBeta(root, depth, -Infinity, Infinity, 0, best);
 			if (abort) break;
-			best = rootBest;
+			best = rootBestMove;
 		}
 		return best;
 	}
 
-	int AB (int[] p, int d, int a, int b, int ply, int hint) {
-		if (d == 0) return Q(p, a, b, ply, 6);
-		if ((++nodes & 1023) == 0 && (stop || lim && sw.ElapsedMilliseconds > 4000)) abort = true;
+	int AlphaBeta (int[] board, int depth, int alpha, int beta, int ply, int hint) {
+		if (depth == 0) return Quiescence(board, alpha, beta, ply, 6);
+		if ((++nodes & 1023) == 0 && (stop || timeLimited && stopwatch.ElapsedMilliseconds > 4000)) abort = true;
 		if (abort) return 0;
-		int[] q = B[ply + 1];
-		int n = Order(p, ply, false, hint), legal = 0;
-		for (int i = 0; i < n; i++) {
-			int m = Pick(ply, i, n);
-			if (!Make(p, m, q)) continue;
+		int[] next = searchBoards[ply + 1];
+		int count = OrderMoves(board, ply, false, hint), legal = 0;
+		for (int i = 0; i < count; i++) {
+			int move = PickMove(ply, i, count);
+			if (!MakeMove(board, move, next)) continue;
 			legal++;
-			int v = -AB(q, d - 1, -b, -a, ply + 1, 0);
+			int score = -AlphaBeta(next, depth - 1, -beta, -alpha, ply + 1, 0);
 			if (abort) return 0;
-			if (v > a) {
-				a = v;
-				if (ply == 0) rootBest = m;
-				if (a >= b) {
-					if (p[m >> 7 & 127] == 0) killer[ply] = m;
-					return a;
+			if (score > alpha) {
+				alpha = score;
+				if (ply == 0) rootBestMove = move;
+				if (alpha >= beta) {
+					if (board[move >> 7 & 127] == 0) killerMoves[ply] = move;
+					return alpha;
 				}
 			}
 		}
 		// No legal move: mated (sooner is worse) or stalemate.
-		return legal > 0 ? a : Attacked(p, p[p[SD] > 0 ? WK : BK], -p[SD]) ? ply - MATE : 0;
+		return legal > 0 ? alpha : Attacked(board, board[board[SideSlot] > 0 ? WhiteKingSlot : BlackKingSlot], -board[SideSlot]) ? ply - Mate : 0;
 	}
 
-	int Q (int[] p, int a, int b, int ply, int qd) {
-		int e = Eval(p);
-		if (e >= b) return e;
-		if (e > a) a = e;
-		if (qd == 0) return a;
-		int[] q = B[ply + 1];
-		int n = Order(p, ply, true, 0);
-		for (int i = 0; i < n; i++) {
-			int m = Pick(ply, i, n);
-			if (!Make(p, m, q)) continue;
-			int v = -Q(q, -b, -a, ply + 1, qd - 1);
-			if (v >= b) return v;
-			if (v > a) a = v;
+	int Quiescence (int[] board, int alpha, int beta, int ply, int depth) {
+		int standPat = Evaluate(board);
+		if (standPat >= beta) return standPat;
+		if (standPat > alpha) alpha = standPat;
+		if (depth == 0) return alpha;
+		int[] next = searchBoards[ply + 1];
+		int count = OrderMoves(board, ply, true, 0);
+		for (int i = 0; i < count; i++) {
+			int move = PickMove(ply, i, count);
+			if (!MakeMove(board, move, next)) continue;
+			int score = -Quiescence(next, -beta, -alpha, ply + 1, depth - 1);
+			if (score >= beta) return score;
+			if (score > alpha) alpha = score;
 		}
-		return a;
+		return alpha;
 	}
 
 	// Best move of the last iteration first, then captures by victim value less attacker value, promotions, the killer.
-	int Order (int[] p, int ply, bool caps, int hint) {
-		int[] mv = ML[ply], sc = SC[ply];
-		int n = Gen(p, mv, caps);
-		for (int i = 0; i < n; i++) {
-			int m = mv[i], v = Math.Abs(p[m >> 7 & 127]) / 10;
-			sc[i] = (m == hint ? INF : v > 0 ? 100000 + V[v] * 10 - V[Math.Abs(p[m & 127]) / 10] / 10 : m == killer[ply] ? 90000 : 0) + (m >> 14) * 1000;
+	int OrderMoves (int[] board, int ply, bool capturesOnly, int hint) {
+		int[] moves = moveLists[ply], scores = moveScores[ply];
+		int count = GenerateMoves(board, moves, capturesOnly);
+		for (int i = 0; i < count; i++) {
+			int move = moves[i], victim = Math.Abs(board[move >> 7 & 127]) / 10;
+			scores[i] = (move == hint ? Infinity : victim > 0 ? 100000 + PieceValues[victim] * 10 - PieceValues[Math.Abs(board[move & 127]) / 10] / 10 : move == killerMoves[ply] ? 90000 : 0) + (move >> 14) * 1000;
 		}
-		return n;
+		return count;
 	}
 
-	int Pick (int ply, int i, int n) {
-		int[] mv = ML[ply], sc = SC[ply];
-		int b = i;
-		for (int j = i + 1; j < n; j++) if (sc[j] > sc[b]) b = j;
-		int m = mv[b], s = sc[b];
-		mv[b] = mv[i]; sc[b] = sc[i];
-		mv[i] = m; sc[i] = s;
-		return m;
+	int PickMove (int ply, int index, int count) {
+		int[] moves = moveLists[ply], scores = moveScores[ply];
+		int best = index;
+		for (int j = index + 1; j < count; j++) if (scores[j] > scores[best]) best = j;
+		int move = moves[best], score = scores[best];
+		moves[best] = moves[index]; scores[best] = scores[index];
+		moves[index] = move; scores[index] = score;
+		return move;
 	}
 
-	// Material and small positional terms (c: 0 in a corner, 12 in the centre), for the side to move.
-	static int Eval (int[] p) {
-		int e = 0;
+	// Material and small positional terms (centrality: 0 in a corner, 12 in the centre), for the side to move.
+	static int Evaluate (int[] board) {
+		int score = 0;
 		for (int i = 21; i < 99; i++) {
-			int v = p[i];
-			if (v == 0 || v == 99) continue;
-			int s = v > 0 ? 1 : -1, ty = v * s / 10, f = i % 10 - 1, r = s > 0 ? 9 - i / 10 : i / 10 - 2;
-			int c = 14 - Math.Abs(2 * f - 7) - Math.Abs(2 * r - 7);
-			e += s * (V[ty] + (ty == 1 ? r * r * 2 + (f == 3 || f == 4 ? r * 4 : 0) : ty == 2 ? c * 5 - 30 : ty == 3 ? c * 2
-				: ty == 4 ? (r == 6 ? 20 : 0) : ty == 8 ? c : (r > 0 ? -20 : 0) + (f == 6 || f == 2 ? 15 : 0) - c));
+			int piece = board[i];
+			if (piece == 0 || piece == 99) continue;
+			int side = piece > 0 ? 1 : -1, type = piece * side / 10, file = i % 10 - 1, rank = side > 0 ? 9 - i / 10 : i / 10 - 2;
+			int centrality = 14 - Math.Abs(2 * file - 7) - Math.Abs(2 * rank - 7);
+			score += side * (PieceValues[type] + (type == 1 ? rank * rank * 2 + (file == 3 || file == 4 ? rank * 4 : 0) : type == 2 ? centrality * 5 - 30 : type == 3 ? centrality * 2
+				: type == 4 ? (rank == 6 ? 20 : 0) : type == 8 ? centrality : (rank > 0 ? -20 : 0) + (file == 6 || file == 2 ? 15 : 0) - centrality));
 		}
-		return e * p[SD];
+		return score * board[SideSlot];
 	}
 }
