@@ -2,7 +2,7 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Usage counters. Events are only counted here, on this machine: nothing is sent anywhere.
+/// Usage counters, kept on this machine. LogEvent sends nothing anywhere: it only saves the session total.
 /// </summary>
 public class Analytiks
 {

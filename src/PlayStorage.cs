@@ -9,11 +9,6 @@ public class PlayStorage
 	public string player1, player2;
 	public int round = 1;
 	public string[] playlist;
-	// Kept as given; the PGN needs only the moves and the names.
-	private string state, myColor;
-	private bool againstComputer, whiteToMove;
-	private sbyte passantSquare;
-	private int idleMoveCounter, moveNumber;
 
 	public PlayStorage()
 	{
@@ -21,14 +16,8 @@ public class PlayStorage
 
 	public PlayStorage(string state, string[] sanMoves, bool againstComputer, string myColor, bool whiteToMove, sbyte passantSquare, int idleMoveCounter, int moveNumber)
 	{
-		this.state = state;
+		// The PGN needs only the moves and the names; the rest of the state is not kept.
 		playlist = sanMoves;
-		this.againstComputer = againstComputer;
-		this.myColor = myColor;
-		this.whiteToMove = whiteToMove;
-		this.passantSquare = passantSquare;
-		this.idleMoveCounter = idleMoveCounter;
-		this.moveNumber = moveNumber;
 	}
 
 	static string PathOf(string fileName)

@@ -57,7 +57,6 @@ namespace UnityEngine
 			if (inScene) Player.objects.Add(this);
 		}
 
-		public bool activeSelf => active;
 		public void SetActive(bool value) => active = value;
 
 		internal Component Add(Type type, bool awake)
