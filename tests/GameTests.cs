@@ -78,10 +78,23 @@ public class GameTests
 	}
 
 	[Fact]
+	public void TheRightMouseButtonOrbitsTheCameraAndTheWheelZooms()
+	{
+		Play.NewHome();
+		Play.Start();
+		Vector3 start = Camera.main.transform.position;
+		Play.Do("key mouse 1+Mouse X=2");
+		Assert.NotEqual(start.x, Camera.main.transform.position.x, 1);
+		Play.Do("key Mouse ScrollWheel=1");
+		Assert.True(Camera.main.transform.position.y < start.y - 1);
+	}
+
+	[Fact]
 	public void TheGameInProgressComesBackAfterAQuit()
 	{
 		Play.NewHome();
 		Play.Start();
+		Play.Do("click New Game");
 		Play.Do("drag e2 e4");
 		Play.Until(() => GUISettingss.sanPlayList.Count == 2 && GUISettingss.chessEngine.IsFinished, 10);
 		Play.Frames(30);

@@ -134,6 +134,7 @@ namespace UnityEngine
 			Time.deltaTime = dt;
 			Time.time += dt;
 			Input.keys.Clear();
+			Input.axes.Clear();
 			Input.mouseUp = false;
 			settled = inputs.Count == 0;
 			if (inputs.Count > 0)
@@ -208,7 +209,15 @@ namespace UnityEngine
 				case "click": inputs.Enqueue(() => Click(rest)); return "";
 				case "type":
 				case "slide": inputs.Enqueue(() => { GUI.actIndex = int.Parse(w[1]); GUI.actValue = w.Length > 2 ? w[2] : ""; }); return "";
-				case "key": inputs.Enqueue(() => Input.keys.UnionWith(rest.Split('+').Select(k => k == "ctrl" ? "left ctrl" : k))); return "";
+				case "key":
+					// A key held for one frame, "mouse 1" the right button; "NAME=VALUE" a mouse axis for that frame.
+					inputs.Enqueue(() =>
+					{
+						foreach (string k in rest.Split('+'))
+							if (k.Contains('=')) Input.axes[k.Split('=')[0]] = float.Parse(k.Split('=')[1], CultureInfo.InvariantCulture);
+							else Input.keys.Add(k == "ctrl" ? "left ctrl" : k);
+					});
+					return "";
 				case "mouse": inputs.Enqueue(() => { GameObject o = GameObject.Find(rest); Send(o, "OnMouseDown"); Input.mouseUp = true; Send(o, "OnMouseUp"); }); return "";
 				case "drag":
 					GameObject piece = null;

@@ -66,6 +66,7 @@ namespace UnityEngine
 	public static class Input
 	{
 		internal static HashSet<string> keys = new HashSet<string>();
+		internal static Dictionary<string, float> axes = new Dictionary<string, float>();
 		internal static bool mouseUp;
 		public static Vector3 mousePosition;
 		public static Touch[] touches => new Touch[0];
@@ -75,9 +76,9 @@ namespace UnityEngine
 		public static bool GetKeyDown(string name) => keys.Contains(name);
 		public static bool GetKey(KeyCode key) => keys.Contains(new[] { "left ctrl", "right ctrl", "left cmd", "right cmd", "escape" }[(int)key]);
 		public static bool GetKeyDown(KeyCode key) => GetKey(key);
-		public static bool GetMouseButton(int button) => false;
+		public static bool GetMouseButton(int button) => keys.Contains("mouse " + button);
 		public static bool GetMouseButtonUp(int button) => button == 0 && mouseUp;
-		public static float GetAxis(string name) => 0;
+		public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : 0;
 	}
 
 	/// Preferences kept in a file under the home folder, read again whenever the home folder changes.
