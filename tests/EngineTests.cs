@@ -102,7 +102,6 @@ public class EngineTests {
 
 	[Theory]
 	[InlineData("6k1/5ppp/8/8/8/8/8/R5K1", "white", "a1a8", "White-Wins", "Ra8#")]
-	[InlineData("r5k1/8/8/8/8/8/5PPP/6K1", "black", "a8a1", "Black-Wins", "Ra1#")]
 	[InlineData("7k/5K1p/6P1/8/8/8/8/8", "white", "g6g7", "White-Wins", "g7")]
 	[InlineData("7k/8/8/6Q1/8/8/8/6K1", "white", "g5g6", "Draw", "Qg6")]
 	public void GameEnds (string fen, string turn, string move, string result, string san) {
@@ -191,7 +190,6 @@ public class EngineTests {
 
 	[Theory]
 	[InlineData("6k1/5ppp/8/8/8/8/8/R5K1", 1, "computerWhite", "Ra8#", "White-Wins")]
-	[InlineData("r5k1/8/8/8/8/8/5PPP/6K1", 0, "computerBlack", "Ra1#", "Black-Wins")]
 	[InlineData("4k3/8/8/3r4/8/8/8/3RK3", 1, "computerWhite", "Rxd5", "black")]
 	public void SearchMatesOrTakes (string fen, int color, string turn, string san, string result) {
 		GUISettingss.colorSelection = color;

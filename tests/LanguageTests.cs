@@ -43,7 +43,7 @@ public class LanguageTests
 		Play.Start();
 		Play.Do("click Settings");
 		Play.Do("click New Match");
-		Play.Do("type " + Play.Look().Split('\n').First(l => l.Contains("TextField")).Trim().Split(':')[0] + " Ann");
+		Play.Do("type " + Play.Index("TextField") + " Ann");
 		Play.Do("click French");
 		Play.Frames(2);
 		Assert.Equal(("Ann", "Joueur 2", "Réglages"), (GUISettingss.player1, GUISettingss.player2, LanguageManager.GetText("Settings")));

@@ -15,7 +15,7 @@ class Room : IDisposable
 	readonly ChatRoom.ChatRoomServer server;
 	readonly HttpClient http = new HttpClient();
 	volatile bool gone;
-	readonly string url, bob;
+	readonly string url, bob, hosts = Environment.GetEnvironmentVariable("UNITY_WWW_HOSTS");
 	readonly List<string> heard = new List<string>();
 	string last = "0";
 	public string users = "";
@@ -64,6 +64,7 @@ class Room : IDisposable
 	{
 		lock (heard) gone = true;
 		server.Stop();
+		Environment.SetEnvironmentVariable("UNITY_WWW_HOSTS", hosts);
 		GUIQuabetix.loggedin = GUISettingss.disabled = GUINavegation.showchat = false;
 	}
 }
@@ -73,8 +74,6 @@ public class OnlineTests
 	const string P = "CHESSQBX ";
 
 	static void Until(Func<bool> done, float seconds = 30) => Play.Until(done, seconds, 5);
-
-	static int Index(string text) => int.Parse(Play.Look().Split('\n').First(l => l.Contains(text)).Trim().Split(':')[0]);
 
 	// A new start of alice's game with her saved credentials; Settings, Online, Check Login.
 	static void Alice(string password = "secret")
@@ -144,8 +143,8 @@ public class OnlineTests
 		Play.Do("click No");
 		Until(() => r.Heard(P + "Invitation denied from alice to bob"));
 		Until(() => GUIQuabetix.friendslist.Contains("bob"));
-		Play.Do("click " + (Index("Grid \"bob") - 1));
-		Play.Do("click " + (Index("Grid \"bob") - 1));
+		Play.Do("click " + (Play.Index("Grid \"bob") - 1));
+		Play.Do("click " + (Play.Index("Grid \"bob") - 1));
 		Until(() => r.Heard(P + "Invitation from alice to bob"));
 		Assert.Contains("Waiting for bob...", Play.Look());
 		Play.Do("click Cancel");
@@ -175,7 +174,7 @@ public class OnlineTests
 
 		r.Say("Send Message from bob to alice :hello alice");
 		Until(() => Play.Look().Contains("\nbob     : hello alice"));
-		Play.Do("type " + Index("TextField") + " hi bob");
+		Play.Do("type " + Play.Index("TextField") + " hi bob");
 		Play.Do("click Send");
 		Until(() => r.Heard("Send Message from alice to bob :hi bob"));
 		Assert.Contains("\nalice   : hi bob", GUINavegation.chatLog);

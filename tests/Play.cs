@@ -55,6 +55,9 @@ public static class Play
 
 	public static string Look() => Player.Look();
 
+	/// <summary>The number of the nth control shown whose line holds the text.</summary>
+	public static int Index(string text, int n = 0) => int.Parse(Look().Split('\n').Where(l => l.Contains(text)).ElementAt(n).Trim().Split(':')[0]);
+
 	public static string[] Pieces() => Look().Split('\n').Where(l => l.Contains("(Clone)") && l.Contains(" on ")).Select(l => l.Trim()).ToArray();
 
 	/// <summary>The name of what stands on a square, such as "WhitePawn", or null.</summary>

@@ -36,9 +36,8 @@ public class StartTests
 		Play.Do("click Board");
 		Play.Do("click Advanced");
 		Play.Do("click Drag and Drop");
-		string[] look = Play.Look().Split('\n');
-		Play.Do("type " + look.First(l => l.Contains("TextField")).Trim().Split(':')[0] + " Ann");
-		Play.Do("slide " + look.First(l => l.Contains("Slider")).Trim().Split(':')[0] + " 0.25");
+		Play.Do("type " + Play.Index("TextField") + " Ann");
+		Play.Do("slide " + Play.Index("Slider") + " 0.25");
 		Play.Do("click Game");
 		Play.Do("quit");
 		Assert.True(Player.quitting);

@@ -9,8 +9,6 @@ public class StorageTests
 	static string[] List() => Play.Look().Split('\n').SkipWhile(l => !l.EndsWith("Label \"\"")).TakeWhile(l => !l.Contains("Grid"))
 		.Where(l => l.Contains("Button")).Select(l => l.Split('"')[1]).ToArray();
 
-	static string Field(int n) => Play.Look().Split('\n').Where(l => l.Contains("TextField")).ElementAt(n).Trim().Split(':')[0];
-
 	static void LoadMatch(string file)
 	{
 		Play.Do("click Settings");
@@ -25,8 +23,8 @@ public class StorageTests
 		Play.Start();
 		Play.Do("click Settings");
 		Play.Do("click New Match");
-		Play.Do("type " + Field(0) + " Ann");
-		Play.Do("type " + Field(1) + " Bob");
+		Play.Do("type " + Play.Index("TextField") + " Ann");
+		Play.Do("type " + Play.Index("TextField", 1) + " Bob");
 		Play.Do("click Game");
 		Play.Frames(2);
 		Play.Do("drag e2 e4");
@@ -102,7 +100,7 @@ public class StorageTests
 		Play.Start();
 		Play.Do("click Settings");
 		Play.Do("click French");
-		Play.Do("type " + Field(0) + " Ann");
+		Play.Do("type " + Play.Index("TextField") + " Ann");
 		Play.Do("click Foncées");
 		Play.Do("click Jouer");
 		Play.Do("key ctrl+s");
