@@ -148,7 +148,7 @@ public class ChessClassicEngine {
 		int move = previous[MoveSlot], from = move & 127, to = move >> 7 & 127, side = Math.Sign(previous[from]), type = Math.Abs(previous[from]) / 10, promotion = move >> 14;
 		// A promoted piece is removed and its pawn comes back through restorePawnPiece.
 		AddBoardMove(SquareName(to) + "-" + (promotion > 0 ? "" : SquareName(from)));
-		if (type == 9 && Math.Abs(to - from) == 2) AddBoardMove(to > from ? SquareName(to - 1) + "-" + SquareName(to + 1) : SquareName(to + 1) + "-" + SquareName(to - 2));
+		if (IsCastling(type, from, to)) AddBoardMove(to > from ? SquareName(to - 1) + "-" + SquareName(to + 1) : SquareName(to + 1) + "-" + SquareName(to - 2));
 		if (promotion > 0) restorePawnPiece = ColorName(side) + "-pawn-" + SquareName(from);
 		if (previous[to] != 0) restorePiece = ColorName(-side) + "-" + PieceNames[Math.Abs(previous[to]) / 10] + "-" + SquareName(to);
 		else if (type == 1 && to == previous[EnPassantSlot]) restorePawnPiece = ColorName(-side) + "-pawn-" + SquareName(to + 10 * side);
@@ -192,7 +192,7 @@ public class ChessClassicEngine {
 			bool enPassant = type == 1 && to == position[EnPassantSlot];
 			ApplyMove(move, false);
 			int result = Finish(side);
-			entries.Add(SquareName(from) + SquareName(to) + (type == 9 && Math.Abs(to - from) == 2 ? (to > from ? "O-O" : "O-O-O")
+			entries.Add(SquareName(from) + SquareName(to) + (IsCastling(type, from, to) ? (to > from ? "O-O" : "O-O-O")
 				: type == 1 && !enPassant ? (result == 2 ? "#" : move >> 14 > 0 ? "=" + PieceLetters[move >> 14] : "") : ""));
 		}
 		return entries.ToArray();
@@ -249,7 +249,7 @@ public class ChessClassicEngine {
 		// A pawn's mate, promotion or not, gets its '#' from GameMonitor (but for en passant).
 		GUISettingss.sanPlayList.Push(san + (result == 1 ? "+" : result == 2 && (type != 1 || enPassant) ? "#" : ""));
 		string[] moveArray = { fromName.Substring(0, 1), fromName.Substring(1), toName.Substring(0, 1), toName.Substring(1),
-			type == 9 && Math.Abs(to - from) == 2 ? (to > from ? "O-O" : "O-O-O") : "", promotion > 0 ? GUISettingss.kPiece : "",
+			IsCastling(type, from, to) ? (to > from ? "O-O" : "O-O-O") : "", promotion > 0 ? GUISettingss.kPiece : "",
 			promotion > 0 ? PieceLetters[promotion].ToString() : "", char.ToUpper(pieceName[0]) + pieceName.Substring(1), ColorName(side), "y" };
 		if (computer) myGameMove = moveArray;
 		else gameMove = moveArray;
@@ -277,7 +277,7 @@ public class ChessClassicEngine {
 		int captured = position[to] != 0 ? to : type == 1 && to == position[EnPassantSlot] ? to + 10 * side : 0;
 		if (captured != 0) AddBoardMove(SquareName(captured) + "-");
 		AddBoardMove(SquareName(from) + "-" + SquareName(to));
-		if (type == 9 && Math.Abs(to - from) == 2) AddBoardMove(to > from ? SquareName(to + 1) + "-" + SquareName(to - 1) : SquareName(to - 2) + "-" + SquareName(to + 1));
+		if (IsCastling(type, from, to)) AddBoardMove(to > from ? SquareName(to + 1) + "-" + SquareName(to - 1) : SquareName(to - 2) + "-" + SquareName(to + 1));
 	}
 
 	void AddBoardMove (string change) {
@@ -315,6 +315,11 @@ public class ChessClassicEngine {
 		return side > 0 ? "white" : "black";
 	}
 
+	// A king moving two files castles.
+	static bool IsCastling (int type, int from, int to) {
+		return type == 9 && Math.Abs(to - from) == 2;
+	}
+
 	static string SquareName (int index) {
 		return "" + (char)(96 + index % 10) + (10 - index / 10);
 	}
@@ -333,7 +338,7 @@ public class ChessClassicEngine {
 
 	string San (int move) {
 		int from = move & 127, to = move >> 7 & 127, promotion = move >> 14, type = Math.Abs(position[from]) / 10;
-		if (type == 9 && Math.Abs(to - from) == 2) return to > from ? "O-O" : "O-O-O";
+		if (IsCastling(type, from, to)) return to > from ? "O-O" : "O-O-O";
 		bool capture = position[to] != 0 || type == 1 && to == position[EnPassantSlot];
 		string fromName = SquareName(from);
 		if (type == 1) return (capture ? fromName.Substring(0, 1) + "x" : "") + SquareName(to) + (promotion > 0 ? "=" + PieceLetters[promotion] : "");
