@@ -24,6 +24,7 @@ public static class Play
 	public static void Start(Action<string> scenes = null)
 	{
 		Player.sceneBuilder = scenes ?? Scenes.Build;
+		GUISettingss.isLoadedMatch = false; // static: a new start of the program has no loaded match
 		Player.Reset("Intro");
 		Until(() => Application.loadedLevelName != "Intro");
 		Frames(2);
