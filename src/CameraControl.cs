@@ -105,6 +105,8 @@ public virtual void  PlayDrop (){
 		
         if (Input.touchCount > 0) {
             if (Input.touchCount == 1) {
+                // One finger ends a pinch, so the next one starts without a baseline.
+                prevdistance = 0;
                 if (Input.GetTouch(0).phase == TouchPhase.Moved) {			
                     Vector2 delta = Input.GetTouch(0).deltaPosition;
                     x += delta.x * 1.0F;

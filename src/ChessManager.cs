@@ -479,14 +479,14 @@ public class ChessManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Polls every 2 seconds while logged in. Each Beam runs on its own, so a slow reply can
-    /// overlap the next poll.
+    /// Polls while logged in, 2 seconds after each Beam ends, so a slow reply is read before the
+    /// next poll sends its lastID.
     /// </summary>
     public virtual IEnumerator Beacon()
     {
         while (GUIQuabetix.loggedin)
         {
-            StartCoroutine(Beam());
+            yield return StartCoroutine(Beam());
             yield return new WaitForSeconds(2f);
         }
     }

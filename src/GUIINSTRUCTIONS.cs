@@ -46,10 +46,10 @@ public class GUIInstructions : MonoBehaviour
 						// together scroll twice as fast.
 						textscroll += touch.deltaPosition.y;
 					
-					// The offset is kept within 0 to textheight.
-					if(textscroll > textheight)
+					// The offset is kept within 0 to textheight less the view's 440.
+					if(textscroll > textheight - 440)
 					{
-						textscroll = textheight;	
+						textscroll = textheight - 440;	
 					}
 					if(textscroll < 0)
 					{

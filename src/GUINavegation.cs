@@ -488,10 +488,10 @@ public class GUINavegation : MonoBehaviour {
 		GUISettingss.oldColorPlayer2 = GUISettingss.colorPlayer2;
 	}
 
+	// The application is already quitting, so the save does not quit again.
 	public virtual void OnApplicationQuit() {
-		Application.CancelQuit();
 		StartCoroutine(Analytiks.LogEvent("Quit Game"));
-		SavePrefs(true);
+		SavePrefs(false);
 	}
 
 	public virtual void SavePrefs(bool quitting) {
@@ -522,7 +522,7 @@ public class GUINavegation : MonoBehaviour {
 		PlayerPrefs.SetString("Player1", GUISettingss.player1);
 		PlayerPrefs.SetString("Player2", GUISettingss.player2);
 		PlayerPrefs.SetString("Username", GUIQuabetix.username);
-		PlayerPrefs.SetString("Password", GUIQuabetix.password);
+		// The password typed in Settings is not written to disk.
 		PlayerPrefs.SetFloat("VolumeFX", GUISettingss.volumeFX);
 		PlayerPrefs.SetFloat("VolumeBG", GUISettingss.volumeBG);
 		PlayerPrefs.SetInt("FasterRender", GUISettingss.fasterRender? 1 : 0);

@@ -693,6 +693,7 @@ public class GUISettingss : MonoBehaviour {
 			// gives black and 4 gives white.
 			chessEngine.GameTurn = sanPlayList.length % 2 != 0 ? "black" : "white";
 			playTimes = new float[2];
+			isLoadedMatch = true;
 			Application.LoadLevel("Game");
 		}
 		catch (System.Exception ex)
@@ -707,9 +708,8 @@ public class GUISettingss : MonoBehaviour {
 			sanAuxPlayList.Clear();
 			round = 1;
 		}
-		// This runs after both success and failure, so the load flags are cleared even if the file
+		// This runs after both success and failure, so isLoading is cleared even if the file
 		// could not be read.
-		isLoadedMatch = true;
 		isLoading = false;
 	}
 	

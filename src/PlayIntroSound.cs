@@ -558,6 +558,8 @@ public class PlayIntroSound : MonoBehaviour
 			GUISettingss.chessEngine.Restart();
 			GUISettingss.auxPlayList.Clear();
 			GUISettingss.playList.Clear();
+			GUISettingss.sanPlayList.Clear();
+			GUISettingss.printedList = string.Empty;
 			GUISettingss.playTimes[0] = 0;
 			GUISettingss.playTimes[1] = 0;
 		}

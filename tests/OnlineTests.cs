@@ -57,6 +57,15 @@ class Room : IDisposable
 		lock (heard) return heard.Contains(text);
 	}
 
+	// Holds the room's one handler on a request whose body has not come, so the replies wait until the socket sends it.
+	public Socket Stall()
+	{
+		Socket s = new Socket(SocketType.Stream, ProtocolType.Tcp);
+		s.Connect(new Uri(url).Host, new Uri(url).Port);
+		s.Send(System.Text.Encoding.ASCII.GetBytes("POST /x HTTP/1.1\r\nHost: 127.0.0.1\r\nContent-Length: 1\r\n\r\n"));
+		return s;
+	}
+
 	// Bob quits without a word.
 	public void Leave() => gone = true;
 
@@ -129,6 +138,8 @@ public class OnlineTests
 			r.Say(null);
 			Assert.DoesNotContain("alice", r.users);
 			Assert.Contains("Button \"Login\"", Play.Look());
+			Play.Do("quit"); // the password typed is not saved
+			Assert.DoesNotContain("secret", System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "prefs")));
 		}
 	}
 
@@ -173,7 +184,15 @@ public class OnlineTests
 		Until(() => Play.On("e5") == "BlackPawn" && GUISettingss.isMyTurn);
 
 		r.Say("Send Message from bob to alice :hello alice");
+		// The room is slower than two polls: the line still shows once.
+		using (Socket s = r.Stall())
+		{
+			Play.Frames(150, 5);
+			s.Send(new byte[] { 61 });
+		}
 		Until(() => Play.Look().Contains("\nbob     : hello alice"));
+		Play.Frames(30, 5);
+		Assert.Equal(GUINavegation.chatLog.IndexOf("hello alice"), GUINavegation.chatLog.LastIndexOf("hello alice"));
 		Play.Do("type " + Play.Index("TextField") + " hi bob");
 		Play.Do("click Send");
 		Until(() => r.Heard("Send Message from alice to bob :hi bob"));
