@@ -577,8 +577,4 @@ public class PlayIntroSound : MonoBehaviour
 		return result;
 	}
 	
-	
-	public virtual void Main()
-	{
-	}
 }

@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 [System.Serializable]
@@ -76,8 +75,8 @@ public class GUIInstructions : MonoBehaviour
 			
 			if(Screen.width < GUISettingss.widthLimit || PlayIntroSound.mobile)
 			{
-				// The GUI is scaled uniformly by Screen.width/widthLimit; a width of 800 against a
-				// limit of 1000 gives 0.8.
+				// The GUI is scaled uniformly by Screen.width/widthLimit; a width of 960 against the
+				// limit of 1280 gives 0.75.
 				GUI.matrix = Matrix4x4.TRS(Vector3.zero , Quaternion.AngleAxis(0,new Vector3(0,1,0)) , new Vector3(1f*Screen.width/GUISettingss.widthLimit,1f*Screen.width/GUISettingss.widthLimit,1f));
 				maxwidth = GUISettingss.widthLimit;
 				// The height is converted to the same scaled units so the aspect ratio is kept.
@@ -111,8 +110,4 @@ public class GUIInstructions : MonoBehaviour
 	  	 
 	 }
 	 
-	
-	 public virtual void Main()
-	{
-	}
 }
