@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Boo.Lang.Runtime;
-using UnityScript.Lang;
 
 [Serializable]
 public class ChessManager : MonoBehaviour
@@ -98,7 +96,7 @@ public class ChessManager : MonoBehaviour
     {
         chessRepo = (ChessRepo)GetComponent(typeof(ChessRepo));
         GUISettingss.gameReady = false;
-        if (RuntimeServices.EqualityOperator(GUISettingss.chessEngine, null))
+        if (GUISettingss.chessEngine == null)
         {
             GUISettingss.chessEngine = new ChessClassicEngine();
         }
@@ -129,15 +127,15 @@ public class ChessManager : MonoBehaviour
         mySet = chessRepo.GetChessSet(GUISettingss.selectionSet);
         myGhostSet = chessRepo.GetGhostSet(GUISettingss.selectionSet);
         GameObject[] set = chessRepo.GetChessSet(GUISettingss.selectionBoard);
-        GameObject gameObject = (GameObject)Instantiate(set[0], Vector3.zero, Quaternion.identity);
-        Quaternion rotation = gameObject.transform.rotation;
+        GameObject boardModel = (GameObject)Instantiate(set[0], Vector3.zero, Quaternion.identity);
+        Quaternion rotation = boardModel.transform.rotation;
         Vector3 eulerAngles = rotation.eulerAngles;
         // The board model is turned half a circle about Y so it faces the camera.
         eulerAngles.y = 180f;
         rotation.eulerAngles = eulerAngles;
-        gameObject.transform.rotation = rotation;
-        GameObject gameObject2 = null;
-        Vector3 vector = Vector3.zero;
+        boardModel.transform.rotation = rotation;
+        GameObject newSquare = null;
+        Vector3 squarePosition = Vector3.zero;
         iterI = 0;
         while (iterI < 8)
         {
@@ -146,20 +144,20 @@ public class ChessManager : MonoBehaviour
             {
                 // Squares are 1.4 units apart and centred on the origin. Index 0 lands on -4.9 and
                 // index 7 on +4.9, since -4.9 + 1.4*7 = 4.9.
-                vector.x = -4.9f + 1.4f * (float)iterJ;
-                vector.z = -4.9f + 1.4f * (float)iterI;
+                squarePosition.x = -4.9f + 1.4f * iterJ;
+                squarePosition.z = -4.9f + 1.4f * iterI;
                 // Lifts the square slightly above the board mesh so the two surfaces do not fight
                 // for the same depth.
-                vector.y = 0.03f;
+                squarePosition.y = 0.03f;
                 // Which square prefab is used depends on whether drag and drop is enabled.
-                gameObject2 = (GameObject)Instantiate((!GUISettingss.useDragDrop) ? squareSel : square, vector, Quaternion.identity);
+                newSquare = (GameObject)Instantiate((!GUISettingss.useDragDrop) ? squareSel : square, squarePosition, Quaternion.identity);
                 // iterJ is the file and iterI is the rank, so the names run from "a1" to "h8".
                 // Other code finds squares with Find by these names.
-                gameObject2.name = lettersCood[iterJ] + (iterI + 1);
-                gameObject2.transform.parent = transform;
+                newSquare.name = lettersCood[iterJ] + (iterI + 1);
+                newSquare.transform.parent = transform;
                 // A piece is placed only once its square exists, because CreatePieceAt looks the
                 // square up by name.
-                CreatePieceAt(gameObject2.name, GUISettingss.chessEngine.GetPieceAt(iterJ, iterI));
+                CreatePieceAt(newSquare.name, GUISettingss.chessEngine.GetPieceAt(iterJ, iterI));
                 iterJ++;
             }
             iterI++;
@@ -187,16 +185,16 @@ public class ChessManager : MonoBehaviour
             {
                 // In mode 0 the player named is chosen from myColor; a colour without "hite" picks
                 // player1.
-                StartCoroutine(SpeakString(RuntimeServices.op_Addition("your turn ", (!GUISettingss.chessEngine.myColor.Contains("hite")) ? GUISettingss.player1 : GUISettingss.player2)));
+                StartCoroutine(SpeakString("your turn " + ((!GUISettingss.chessEngine.myColor.Contains("hite")) ? GUISettingss.player1 : GUISettingss.player2)));
             }
         }
         else if (GUISettingss.selectionMode == 1)
         {
-            StartCoroutine(SpeakString(RuntimeServices.op_Addition("your turn ", (!GUISettingss.chessEngine.GameTurn.Equals("black")) ? GUISettingss.player1 : GUISettingss.player2)));
+            StartCoroutine(SpeakString("your turn " + ((!GUISettingss.chessEngine.GameTurn.Equals("black")) ? GUISettingss.player1 : GUISettingss.player2)));
         }
         else if (GUISettingss.selectionMode == 2 && GUISettingss.isMyTurn)
         {
-            StartCoroutine(SpeakString(RuntimeServices.op_Addition("your turn ", GUIQuabetix.username)));
+            StartCoroutine(SpeakString("your turn " + GUIQuabetix.username));
         }
         // Stores the opening turn so Update speaks only when the turn later changes.
         prevTurn = GUISettingss.chessEngine.GameTurn;
@@ -210,7 +208,7 @@ public class ChessManager : MonoBehaviour
     {
         if (!GUISettingss.chessEngine.restorePiece.Equals(string.Empty))
         {
-            restoreData = GUISettingss.chessEngine.restorePiece.Split("-"[0]);
+            restoreData = GUISettingss.chessEngine.restorePiece.Split('-');
             // Layout of mySet as this code reads it: white pieces start at 0 and black at 6, then
             // pawn is +1, rook +2, knight +3, bishop +4 and queen +5. For example,
             // "black-bishop-c8" gives 6 + 4 = 10. A piece name with no match stays at the base
@@ -242,7 +240,7 @@ public class ChessManager : MonoBehaviour
         }
         if (!GUISettingss.chessEngine.restorePawnPiece.Equals(string.Empty))
         {
-            restorePData = GUISettingss.chessEngine.restorePawnPiece.Split("-"[0]);
+            restorePData = GUISettingss.chessEngine.restorePawnPiece.Split('-');
             // Only the pawn slot is used here: 1 for white and 7 for black.
             restorePIndex = ((!restorePData[0].Equals("white")) ? 7 : 1);
             objPiece = (GameObject)Instantiate(mySet[restorePIndex], myTransform.Find(restorePData[2]).position, Quaternion.identity);
@@ -250,7 +248,7 @@ public class ChessManager : MonoBehaviour
         }
         // The move is held back while a promotion is open. PromotePawn then adds the chosen piece
         // and sends the move itself.
-        if (GUISettingss.selectionMode == 2 && !onlineMessage.Equals(string.Empty) && !RuntimeServices.ToBool(isPromotion))
+        if (GUISettingss.selectionMode == 2 && !onlineMessage.Equals(string.Empty) && !isPromotion)
         {
             SendPlayMessage(onlineMessage);
             onlineMessage = string.Empty;
@@ -265,12 +263,12 @@ public class ChessManager : MonoBehaviour
             {
                 if (!GUISettingss.chessEngine.GameTurn.Contains("computer"))
                 {
-                    StartCoroutine(SpeakString(RuntimeServices.op_Addition("your turn ", (!GUISettingss.chessEngine.myColor.Contains("hite")) ? GUISettingss.player1 : GUISettingss.player2)));
+                    StartCoroutine(SpeakString("your turn " + ((!GUISettingss.chessEngine.myColor.Contains("hite")) ? GUISettingss.player1 : GUISettingss.player2)));
                 }
             }
             else if (GUISettingss.selectionMode == 1)
             {
-                StartCoroutine(SpeakString(RuntimeServices.op_Addition("your turn ", (!GUISettingss.chessEngine.GameTurn.Equals("black")) ? GUISettingss.player1 : GUISettingss.player2)));
+                StartCoroutine(SpeakString("your turn " + ((!GUISettingss.chessEngine.GameTurn.Equals("black")) ? GUISettingss.player1 : GUISettingss.player2)));
                 CameraControl.isChangeTurn = true;
             }
             // A mate names the winning side's player and a draw ends the game in GUINavegation's
@@ -332,13 +330,13 @@ public class ChessManager : MonoBehaviour
             objPiece = (GameObject)Instantiate(mySet[(!GUISettingss.chessEngine.GameTurn.Contains("hite")) ? 11 : 5], myTransform.Find(promotedSq).position, Quaternion.identity);
         }
         // The engine receives "square-piece", such as "e8-queen".
-        GUISettingss.chessEngine.PromotePlayerPawn(RuntimeServices.op_Addition(RuntimeServices.op_Addition(promotedSq, "-"), newPiece));
+        GUISettingss.chessEngine.PromotePlayerPawn(promotedSq + "-" + newPiece);
         promotedSq = string.Empty;
-        if (GUISettingss.selectionMode == 2 && !onlineMessage.Equals(string.Empty) && !RuntimeServices.ToBool(isPromotion))
+        if (GUISettingss.selectionMode == 2 && !onlineMessage.Equals(string.Empty) && !isPromotion)
         {
             // The online move gains the piece as a third '-' part, such as "e7-e8-queen". Beam
             // reads that part back as the promotion for PutMove.
-            onlineMessage = RuntimeServices.op_Addition(onlineMessage, RuntimeServices.op_Addition("-", newPiece));
+            onlineMessage = onlineMessage + "-" + newPiece;
             SendPlayMessage(onlineMessage);
             onlineMessage = string.Empty;
         }
@@ -388,7 +386,7 @@ public class ChessManager : MonoBehaviour
         {
             objPiece = (GameObject)Instantiate(mySet[(!GUISettingss.chessEngine.GameTurn.Contains("hite")) ? 11 : 5], myTransform.Find(promotedSq).position, Quaternion.identity);
         }
-        GUISettingss.chessEngine.PromotePlayerPawn(RuntimeServices.op_Addition(RuntimeServices.op_Addition(promotedSq, "-"), newPiece));
+        GUISettingss.chessEngine.PromotePlayerPawn(promotedSq + "-" + newPiece);
         promotedSq = string.Empty;
     }
 
@@ -399,17 +397,17 @@ public class ChessManager : MonoBehaviour
     public virtual void StartReplay(string strPlay)
     {
         // Any earlier ghosts are removed first, so only one replay move is shown at a time.
-        if ((bool)GUISettingss.replayPiece)
+        if (GUISettingss.replayPiece)
         {
             UnityEngine.Object.Destroy(GUISettingss.replayPiece);
         }
-        if ((bool)GUISettingss.replayCastlePiece)
+        if (GUISettingss.replayCastlePiece)
         {
             UnityEngine.Object.Destroy(GUISettingss.replayCastlePiece);
         }
-        replayData = strPlay.Split("-"[0]);
+        replayData = strPlay.Split('-');
         // Input with fewer than four parts is ignored, after the old ghosts are already gone.
-        if (Extensions.get_length(replayData) < 4)
+        if (replayData.Length < 4)
         {
             return;
         }
@@ -435,7 +433,7 @@ public class ChessManager : MonoBehaviour
         else if (replayData[1].Equals("king"))
         {
             ghostIndex += 5;
-            if (Extensions.get_length(replayData) > 4)
+            if (replayData.Length > 4)
             {
                 // ghostIndex - 4 lands on this colour's rook ghost, because king +5 minus 4 is
                 // rook +1.
@@ -474,7 +472,7 @@ public class ChessManager : MonoBehaviour
         {
             // The text must keep this wording. The receiver in Beam looks for "Game move from X to
             // Y" and takes the move from the ninth space-separated word.
-            StartCoroutine(SendMsg(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Game move from ", GUIQuabetix.username), " to "), GUIQuabetix.opponent), " move = "), playMessage)));
+            StartCoroutine(SendMsg("Game move from " + GUIQuabetix.username + " to " + GUIQuabetix.opponent + " move = " + playMessage));
         }
     }
 
@@ -499,22 +497,22 @@ public class ChessManager : MonoBehaviour
     {
         form = new WWWForm();
         form.AddField("ajx_user", GUIQuabetix.userid);
-        form.AddField("ajx_name", RuntimeServices.op_Addition(GUIQuabetix.status, GUIQuabetix.username));
+        form.AddField("ajx_name", GUIQuabetix.status + GUIQuabetix.username);
         form.AddField("ajx_last", GUIQuabetix.lastID);
         form.AddField("ajx_zone", 0);
         form.AddField("rnd", 36843314);
-        WWW hs_post = new WWW(RuntimeServices.op_Addition(GUIQuabetix.servername, "aroom.php"), form);
+        WWW hs_post = new WWW(GUIQuabetix.servername + "aroom.php", form);
         yield return hs_post;
         if (!string.IsNullOrEmpty(hs_post.error))
         {
-            GUINavegation.chatLog = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(GUINavegation.chatLog, "\n"), "Game Room Error: "), hs_post.error);
+            GUINavegation.chatLog = GUINavegation.chatLog + "\n" + "Game Room Error: " + hs_post.error;
             GUINavegation.showchat = true;
             yield return new WaitForSeconds(2f);
             GUIQuabetix.invited = string.Empty;
             GUIQuabetix.invitedby = string.Empty;
             StartCoroutine(Logout());
             GUINavegation.showchat = false;
-            WWW hs_del = new WWW(RuntimeServices.op_Addition("http://www.chessroom.example/ChessRoom/deletegame.php?gameID=", GUIQuabetix.gameID));
+            WWW hs_del = new WWW("http://www.chessroom.example/ChessRoom/deletegame.php?gameID=" + GUIQuabetix.gameID);
             yield return hs_del;
             GUISettingss.selectionMode = 0;
             yield break;
@@ -524,11 +522,11 @@ public class ChessManager : MonoBehaviour
         GUIQuabetix.lastID = userslist.Substring(0, userslist.IndexOf("^"));
         userslist = userslist.Substring(userslist.IndexOf("^") + 1);
         // A trailing '|' is added to each list so the last entry ends the same way as the others.
-        mssglist = RuntimeServices.op_Addition(userslist.Substring(0, userslist.IndexOf("^")), "|");
-        userslist = RuntimeServices.op_Addition(userslist.Substring(userslist.IndexOf("^") + 1), "|");
+        mssglist = userslist.Substring(0, userslist.IndexOf("^")) + "|";
+        userslist = userslist.Substring(userslist.IndexOf("^") + 1) + "|";
         friendsHelper = new UnityScript.Lang.Array();
         // The loop stops once only the added '|' is left.
-        while (Extensions.get_length(userslist) > 1)
+        while (userslist.Length > 1)
         {
             // Entries whose name contains "quabetix", in any case, are skipped.
             if (userslist.Substring(0, userslist.IndexOf("*")).ToLower().IndexOf("quabetix") < 0)
@@ -562,14 +560,14 @@ public class ChessManager : MonoBehaviour
             disconncounter++;
             if (disconncounter > 3)
             {
-                GUINavegation.chatLog = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(GUINavegation.chatLog, "\n"), GUIQuabetix.opponent), " is not online. Disconnecting...");
+                GUINavegation.chatLog = GUINavegation.chatLog + "\n" + GUIQuabetix.opponent + " is not online. Disconnecting...";
                 GUINavegation.showchat = true;
                 yield return new WaitForSeconds(2f);
                 GUIQuabetix.invited = string.Empty;
                 GUIQuabetix.invitedby = string.Empty;
                 StartCoroutine(Logout());
                 GUINavegation.showchat = false;
-                WWW hs_del2 = new WWW(RuntimeServices.op_Addition("http://www.chessroom.example/ChessRoom/deletegame.php?gameID=", GUIQuabetix.gameID));
+                WWW hs_del2 = new WWW("http://www.chessroom.example/ChessRoom/deletegame.php?gameID=" + GUIQuabetix.gameID);
                 yield return hs_del2;
                 yield return new WaitForSeconds(2f);
                 GUISettingss.chessEngine.Restart();
@@ -580,7 +578,7 @@ public class ChessManager : MonoBehaviour
         {
             disconncounter = 0;
         }
-        while (Extensions.get_length(mssglist) > 1)
+        while (mssglist.Length > 1)
         {
             ttime = mssglist.Substring(0, mssglist.IndexOf("*"));
             mssglist = mssglist.Substring(mssglist.IndexOf("*") + 1);
@@ -590,27 +588,27 @@ public class ChessManager : MonoBehaviour
             mssglist = mssglist.Substring(mssglist.IndexOf("|") + 1);
             // With "Game move from A to B move = e2-e4", word 8 is "e2-e4". This holds only while
             // neither username contains a space.
-            words = tmessage.Split(" "[0]);
-            if (tsender == GUIQuabetix.opponent && tmessage.IndexOf(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Game move from ", GUIQuabetix.opponent), " to "), GUIQuabetix.username)) > -1)
+            words = tmessage.Split(' ');
+            if (tsender == GUIQuabetix.opponent && tmessage.IndexOf("Game move from " + GUIQuabetix.opponent + " to " + GUIQuabetix.username) > -1)
             {
-                tMoveMessage = words[8].Split("-"[0]);
+                tMoveMessage = words[8].Split('-');
                 // A third part, if present, is the promotion piece.
-                GUISettingss.chessEngine.PutMove(tMoveMessage[0], tMoveMessage[1], (Extensions.get_length(tMoveMessage) <= 2) ? null : tMoveMessage[2], true);
+                GUISettingss.chessEngine.PutMove(tMoveMessage[0], tMoveMessage[1], (tMoveMessage.Length <= 2) ? null : tMoveMessage[2], true);
                 if (!GUISettingss.isMyTurn)
                 {
                     GUISettingss.isMyTurn = true;
-                    StartCoroutine(SpeakString(RuntimeServices.op_Addition("your turn ", GUIQuabetix.username)));
+                    StartCoroutine(SpeakString("your turn " + GUIQuabetix.username));
                 }
             }
-            if (tsender == GUIQuabetix.opponent && tmessage.IndexOf(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Send Surrender message from ", GUIQuabetix.opponent), " to "), GUIQuabetix.username)) > -1)
+            if (tsender == GUIQuabetix.opponent && tmessage.IndexOf("Send Surrender message from " + GUIQuabetix.opponent + " to " + GUIQuabetix.username) > -1)
             {
                 // The opponent gave up, whoever's turn it is.
                 GUINavegation.winner = GUIQuabetix.username;
                 GUINavegation.finished = true;
             }
-            if (tsender == GUIQuabetix.opponent && tmessage.IndexOf(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Stop Game from ", GUIQuabetix.opponent), " to "), GUIQuabetix.username)) > -1)
+            if (tsender == GUIQuabetix.opponent && tmessage.IndexOf("Stop Game from " + GUIQuabetix.opponent + " to " + GUIQuabetix.username) > -1)
             {
-                GUINavegation.chatLog = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(GUINavegation.chatLog, "\nGame terminated by "), GUIQuabetix.opponent), "\nDisconnecting...");
+                GUINavegation.chatLog = GUINavegation.chatLog + "\nGame terminated by " + GUIQuabetix.opponent + "\nDisconnecting...";
                 GUINavegation.showchat = true;
                 yield return new WaitForSeconds(2f);
                 GUIQuabetix.invited = string.Empty;
@@ -621,11 +619,11 @@ public class ChessManager : MonoBehaviour
                 GUISettingss.chessEngine.Restart();
                 Application.LoadLevel("Settings");
             }
-            if (tsender == GUIQuabetix.opponent && tmessage.IndexOf(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("Send Message from ", GUIQuabetix.opponent), " to "), GUIQuabetix.username)) > -1)
+            if (tsender == GUIQuabetix.opponent && tmessage.IndexOf("Send Message from " + GUIQuabetix.opponent + " to " + GUIQuabetix.username) > -1)
             {
                 // The sender's name is padded or cut to 8 characters so chat lines align. "Bob"
                 // becomes "Bob     ". The text after the first ':' is shown.
-                GUINavegation.chatLog = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(GUINavegation.chatLog, "\n"), RuntimeServices.op_Addition(GUIQuabetix.opponent, "        ").Substring(0, 8)), ": "), tmessage.Substring(tmessage.IndexOf(":") + 1));
+                GUINavegation.chatLog = GUINavegation.chatLog + "\n" + (GUIQuabetix.opponent + "        ").Substring(0, 8) + ": " + tmessage.Substring(tmessage.IndexOf(":") + 1);
                 GUINavegation.showchat = true;
             }
         }
@@ -638,18 +636,18 @@ public class ChessManager : MonoBehaviour
     {
         form2 = new WWWForm();
         form2.AddField("ajx_user", GUIQuabetix.userid);
-        form2.AddField("ajx_name", RuntimeServices.op_Addition(GUIQuabetix.status, GUIQuabetix.username));
+        form2.AddField("ajx_name", GUIQuabetix.status + GUIQuabetix.username);
         form2.AddField("ajx_last", GUIQuabetix.lastID);
         form2.AddField("ajx_zone", 0);
         form2.AddField("rnd", 36843314);
         form2.AddField("ajx_line", msg);
         form2.AddField("ajx_lbiu", "000");
         form2.AddField("ajx_lclr", 0);
-        WWW hs_send = new WWW(RuntimeServices.op_Addition(GUIQuabetix.servername, "aroom.php"), form2);
+        WWW hs_send = new WWW(GUIQuabetix.servername + "aroom.php", form2);
         yield return hs_send;
         if (!string.IsNullOrEmpty(hs_send.error))
         {
-            GUINavegation.chatLog = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(GUINavegation.chatLog, "\n"), "Message Error: "), hs_send.error);
+            GUINavegation.chatLog = GUINavegation.chatLog + "\n" + "Message Error: " + hs_send.error;
             GUINavegation.showchat = true;
         }
     }
@@ -659,17 +657,13 @@ public class ChessManager : MonoBehaviour
     /// </summary>
     public virtual IEnumerator Logout()
     {
-        WWW hs_out = new WWW(RuntimeServices.op_Addition(RuntimeServices.op_Addition(GUIQuabetix.servername, "logout.php?name="), GUIQuabetix.userid));
+        WWW hs_out = new WWW(GUIQuabetix.servername + "logout.php?name=" + GUIQuabetix.userid);
         yield return hs_out;
         if (!string.IsNullOrEmpty(hs_out.error))
         {
-            print(RuntimeServices.op_Addition("Error: ", hs_out.error));
+            print("Error: " + hs_out.error);
         }
         GUISettingss.disabled = false;
         GUIQuabetix.loggedin = false;
-    }
-
-    public virtual void Main()
-    {
     }
 }

@@ -1,16 +1,6 @@
 // Stand-in for the Boo runtime that UnityScript compiles against (not the real library): the members the game calls.
 using System.Diagnostics;
 
-namespace Boo.Lang.Runtime
-{
-	public static class RuntimeServices
-	{
-		public static bool EqualityOperator(object a, object b) => Equals(a, b);
-		public static string op_Addition(string a, string b) => a + b;
-		public static bool ToBool(object o) => o is bool b ? b : o != null;
-	}
-}
-
 namespace Boo.Lang
 {
 	public static class Builtins

@@ -1,4 +1,4 @@
-// Stand-in for UnityScript's runtime library (not the real library): its growable Array and the length helper, as the game calls them.
+// Stand-in for UnityScript's runtime library (not the real library): its growable Array, as the game calls it.
 using System.Collections.Generic;
 
 namespace UnityScript.Lang
@@ -31,11 +31,5 @@ namespace UnityScript.Lang
 			for (int i = 0; i < items.Count; i++) result.SetValue(items[i], i);
 			return result;
 		}
-	}
-
-	public static class Extensions
-	{
-		public static int get_length(System.Array a) => a.Length;
-		public static int get_length(string s) => s.Length;
 	}
 }
