@@ -132,7 +132,7 @@ public class GUINavegation : MonoBehaviour {
 			//Opciones del juego
 			if(Application.loadedLevelName == "Game") {
 				gamebuttontitle = LanguageManager.GetText("New Game");
-				GUI.enabled = (bool)((bool)ChessManager.turnComplete && GUISettingss.chessEngine.IsFinished);
+				GUI.enabled = ChessManager.turnComplete && GUISettingss.chessEngine.IsFinished;
 			}
 			else
 				gamebuttontitle = LanguageManager.GetText("Game");
@@ -142,7 +142,7 @@ public class GUINavegation : MonoBehaviour {
 				if(Application.loadedLevelName != "Game" ||
 				   (Application.loadedLevelName == "Game" && 
 				 !GUISettingss.chessEngine.GameTurn.Contains("computer") && 
-				 GUISettingss.chessEngine.IsFinished && (bool)ChessManager.turnComplete)) {
+				 GUISettingss.chessEngine.IsFinished && ChessManager.turnComplete)) {
 					GUISettingss.startNewGame = false;
 					GUISettingss.gameReady = false;
 					if(gamebuttontitle == LanguageManager.GetText("New Game")) {
@@ -222,7 +222,7 @@ public class GUINavegation : MonoBehaviour {
 					Application.LoadLevel("Settings");
 				else {
 					if(!GUISettingss.chessEngine.GameTurn.Contains("computer") && 
-					   (bool)ChessManager.turnComplete &&
+					   ChessManager.turnComplete &&
 						GUISettingss.chessEngine.IsFinished) {
 						GUISettingss.isLoadedMatch = false;
 						Application.LoadLevel("Settings");
@@ -236,7 +236,7 @@ public class GUINavegation : MonoBehaviour {
 					Application.LoadLevel("Instructions");
 				else {
 					if(!GUISettingss.chessEngine.GameTurn.Contains("computer") && 
-					   (bool)ChessManager.turnComplete &&
+					   ChessManager.turnComplete &&
 						GUISettingss.chessEngine.IsFinished) {
 						GUISettingss.isLoadedMatch = false;
 						Application.LoadLevel("Instructions");
@@ -251,7 +251,7 @@ public class GUINavegation : MonoBehaviour {
 					Application.LoadLevel("About");
 				else {
 					if(!GUISettingss.chessEngine.GameTurn.Contains("computer") && 
-					   (bool)ChessManager.turnComplete &&
+					   ChessManager.turnComplete &&
 						GUISettingss.chessEngine.IsFinished) {
 						GUISettingss.isLoadedMatch = false;
 						Application.LoadLevel("About");

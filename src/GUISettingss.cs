@@ -478,9 +478,7 @@ public class GUISettingss : MonoBehaviour {
 				// restored straight after, so the flag does not leak into later controls.
 				if (!GUIAbout.unlocked) GUI.enabled = false;
 				GUIQuabetix.username = GUI.TextField(new Rect((maxwidth*.5f)-200, (maxheight*.5f)-160+offY, 200, 60),GUIQuabetix.username);
-				// This takes the first character of the string as the char used to mask the
-				// password.
-				GUIQuabetix.password = GUI.PasswordField(new Rect((maxwidth*.5f)-200, (maxheight*.5f)-80+offY, 200, 60),GUIQuabetix.password,("*"[0]));
+				GUIQuabetix.password = GUI.PasswordField(new Rect((maxwidth*.5f)-200, (maxheight*.5f)-80+offY, 200, 60),GUIQuabetix.password,'*');
 				if (!GUIAbout.unlocked) GUI.enabled = true;
 				
 				if (disabled) GUI.enabled = false;

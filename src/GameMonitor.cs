@@ -42,7 +42,7 @@ public class GameMonitor : MonoBehaviour {
 		canMoveHistory = true;
 	}
 	
-	public new virtual void Start () {
+	public virtual void Start () {
 		
 		canCount = true;
 		strPlay = string.Empty;

@@ -84,16 +84,15 @@ public class PieceControl : MonoBehaviour {
 				
 				
 				// Lifting by 2 units keeps the dragged piece above the others.
-				myTransform.position = (new Vector3((float)myTransform.position.x, (float)myTransform.position.y + 2.0f, (float)myTransform.position.z));
+				myTransform.position = (new Vector3(myTransform.position.x, myTransform.position.y + 2.0f, myTransform.position.z));
 				
 				
 				
 				camCon.PlayGrab();
 				
 				
-				// Depth is corrected by cot of the camera pitch, with 0.017453292 the
-				// degrees-to-radians factor; a pitch of 0 divides by zero.
-				newz = screenSpace.z + (Input.mousePosition.y - screenSpace.y) * 0.03f * Mathf.Cos(0.017453292f * CameraControl.y) / Mathf.Sin(0.017453292f * CameraControl.y);
+				// Depth is corrected by cot of the camera pitch; a pitch of 0 divides by zero.
+				newz = screenSpace.z + (Input.mousePosition.y - screenSpace.y) * 0.03f * Mathf.Cos(Mathf.Deg2Rad * CameraControl.y) / Mathf.Sin(Mathf.Deg2Rad * CameraControl.y);
 				offset = myTransform.position - Camera.main.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y, newz));
 				
 				imPicked = true;
@@ -249,7 +248,7 @@ public class PieceControl : MonoBehaviour {
 		
 	if(GUISettingss.chessEngine.IsFinished && imPicked) {
 			
-			newz = screenSpace.z + (Input.mousePosition.y - screenSpace.y) * 0.03f * Mathf.Cos(0.017453292f * CameraControl.y) / Mathf.Sin(0.017453292f * CameraControl.y);
+			newz = screenSpace.z + (Input.mousePosition.y - screenSpace.y) * 0.03f * Mathf.Cos(Mathf.Deg2Rad * CameraControl.y) / Mathf.Sin(Mathf.Deg2Rad * CameraControl.y);
 			curScreenSpace = new Vector3(Input.mousePosition.x, Input.mousePosition.y, newz);
 			curPosition = Camera.main.ScreenToWorldPoint(curScreenSpace) + offset;
 			

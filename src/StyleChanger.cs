@@ -14,7 +14,7 @@ public class StyleChanger : MonoBehaviour {
 	private GameObject piece;
 	
 	// Use this for initialization
-	public new virtual void Start () {
+	public virtual void Start () {
 		prevstyle = GUISettingss.selectionSet;
 		
 		chessRepo = GetComponent(typeof(ChessRepo)) as ChessRepo;
@@ -27,7 +27,7 @@ public class StyleChanger : MonoBehaviour {
 	}
 	
 	// Update is called once per frame
-	public new virtual void Update () {
+	public virtual void Update () {
 		
 		// Comparing with the previous frame rebuilds only when a setting changes.
 		if(prevstyle != GUISettingss.selectionSet)
